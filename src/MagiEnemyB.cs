@@ -22,8 +22,6 @@ public class MagiEnemyB : MagiEnemy
     {
         base.Setup();
 
-        m_walk = GetComponent<MagiMoveWalk>();
-        m_rush = GetComponent<MagiMoveRush>();
         if (m_rush != null)
         {
             // One handler serves both events: either way the enemy goes back to walking.
@@ -34,6 +32,8 @@ public class MagiEnemyB : MagiEnemy
 
     protected override void Init()
     {
+        m_walk = GetComponent<MagiMoveWalk>();
+        m_rush = GetComponent<MagiMoveRush>();
         m_walk.m_moveActive = true;
         m_rush.m_moveActive = false;
         base.Init();

@@ -105,7 +105,7 @@ public class MagiPainter : MonoBehaviour
 		}
 	}
 
-	bool GuiButton(Rect rc, string text, Texture image, Texture overImage, bool triggedByMouseDown = false)
+	bool GuiButton(Rect rc, string text, Texture image, Texture overImage = null, bool triggedByMouseDown = false)
 	{
 		if (image != null)
 		{

@@ -153,7 +153,7 @@ public class MagiPainter2 : MonoBehaviour
 		// cubeConsumeQt ends at 0.
 		foreach (MagiCollectibles col in MagiCollectibles.All)
 		{
-			if (col.m_Type == MagiCollectibleType.Cube)
+			if (col.m_Type == MagiCollectibles.MagiCollectiblesType.Cube)
 			{
 				cubeConsumeQt = 0;
 				AddCubeToGUI();
@@ -689,7 +689,7 @@ public class MagiPainter2 : MonoBehaviour
 		}
 		else
 		{
-			mSelectedZone = MagiPowerZone.GetPowerZoneAt(pos);
+			mSelectedZone = MagiPowerZone.GetPowerZoneAt(pos, 0);
 			
 			if ( mSelectedZone != null)
 			{

@@ -200,9 +200,9 @@ public class MagiUtils : MonoBehaviour
         MagiEnemy otherEnemy = a_otherCollider.gameObject.GetComponent<MagiEnemy>();
         if (otherEnemy == null)
         {
-            otherEnemy = a_thisCollider.gameObject.GetComponentInParent<MagiEnemy>();
+            otherEnemy = a_otherCollider.gameObject.GetComponentInParent<MagiEnemy>();
         }
-        if (otherEnemy != null && otherEnemy == a_firerer)
+        if (otherEnemy != null && otherEnemy.gameObject == a_firerer)
         {
             return false;
         }

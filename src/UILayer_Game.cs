@@ -479,7 +479,7 @@ public class UILayer_Game : UILayer
     /// <param name="index">Index du bouton allumé.</param>
     void ButtonSelected(int index)
     {
-        if (currPosition == index && currPosition < 0 || currPosition >= powers.Length)
+        if (currPosition == index || currPosition < 0 || currPosition >= powers.Length)
             return;
 
         //Reset du sélectionnable précédent (redémarrage de la transition)

@@ -8,7 +8,7 @@ public class WhichWorldManager : MonoBehaviour
 
     private void OnEnable()
     {
-        Destroy(this);
+        StartCoroutine(Delay());
     }
 
     /// <summary>
@@ -19,5 +19,6 @@ public class WhichWorldManager : MonoBehaviour
         yield return new WaitUntil(() => MagiManageLevels.Single != null);
 
         MagiManageLevels.Single.SetCamera(cameraNumber);
+        Destroy(this);
     }
 }
