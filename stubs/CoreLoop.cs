@@ -253,8 +253,11 @@ namespace UnityEngine
 			Input.NextFrame();
 			SceneManagement.SceneManager.ProcessPending();
 			RunStarts();
-			CallAll("FixedUpdate");
-			Physics2D.Step();
+			if (Time.timeScale > 0f)
+			{
+				CallAll("FixedUpdate");
+				Physics2D.Step();
+			}
 			RunStarts();
 			CallAll("Update");
 			RunCoroutines(false);

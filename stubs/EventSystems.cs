@@ -14,11 +14,8 @@ namespace UnityEngine.EventSystems
 	// Base of the UI behaviours: the life-cycle messages as virtual methods that subclasses override.
 	public abstract class UIBehaviour : MonoBehaviour
 	{
-		protected virtual void Awake() { }
 		protected virtual void OnEnable() { }
-		protected virtual void Start() { }
 		protected virtual void OnDisable() { }
-		protected virtual void OnDestroy() { }
 		public virtual bool IsActive() { return isActiveAndEnabled; }
 	}
 
