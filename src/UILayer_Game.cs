@@ -164,6 +164,10 @@ public class UILayer_Game : UILayer
     {
         base.Update();
 
+        // Puzzle mode follows the painter's paint mode, whatever switched it.
+        if (MagiPainter2.Single && puzzleMode != MagiPainter2.Single.IsPaintActive)
+            SetGameMode(MagiPainter2.Single.IsPaintActive);
+
         //Gestion de la partie style solveur / score d'attaque
         if (puzzleMode)
         {
