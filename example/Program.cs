@@ -37,9 +37,8 @@ static class Program
 			}
 			for (int n = int.Parse(words[0]); n > 0 && !quit; n--)
 			{
-				int frame = Time.frameCount;
 				Host.RunFrames(1);
-				quit = Time.frameCount == frame;
+				quit = Host.QuitRequested;
 				Watch();
 			}
 		}

@@ -79,6 +79,8 @@ public static class RootScene
 	public static MagiManageLevels Levels(MagiLevelState stateOnStart)
 	{
 		var levels = new GameObject("MagiManageLevels").AddComponent<MagiManageLevels>();
+		Wiring.Child(levels.transform, "MagiCameraLevels").AddComponent<MagiCameraLevels>()
+			.Set("levelsSetup", new[] { new LevelCameraEffects() });
 		levels.Set("m_StateOnStart", stateOnStart);
 		levels.m_SceneRacine = Name;
 		levels.m_WorldMapName = WorldMapScene.Name;

@@ -117,7 +117,7 @@ public class MagiWeapon : MonoBehaviour
         if (m_burstCountLeft > 0 && m_burstCoodownLeft > 0)
         {
             m_burstCoodownLeft -= Time.deltaTime;
-            if (m_burstCoodownLeft < 0)
+            if (m_burstCoodownLeft <= 0)
             {
                 if (isHeroWeapon || !m_ifEnnemy.isInKnockBack)
                 {
@@ -130,7 +130,7 @@ public class MagiWeapon : MonoBehaviour
         {
             m_bulletCoodownLeft -= Time.deltaTime;
         }
-        if (m_bulletCoodownLeft < 0)
+        if (m_bulletCoodownLeft <= 0)
         {
             // AutoFire fires on every cooldown, whether or not a target is detected.
             if (AutoFire || (m_targetDetected && FireOnlyIfDetected && !m_ifEnnemy.isInKnockBack))
@@ -166,7 +166,7 @@ public class MagiWeapon : MonoBehaviour
     #region Public Methods
     public bool CanFire()
     {
-        return m_bulletCoodownLeft < 0f && (isHeroWeapon || !m_ifEnnemy.isInKnockBack);
+        return m_bulletCoodownLeft <= 0f && (isHeroWeapon || !m_ifEnnemy.isInKnockBack);
     }
 
     public void Fire()

@@ -31,6 +31,9 @@ namespace UnityEngine
 		public static void SetMouse(float x, float y) { Input.SetMousePosition(new Vector3(x, y, 0)); }
 		public static void ReleaseAll() { Input.ReleaseAll(); }
 
+		// True once the game has called Application.Quit.
+		public static bool QuitRequested { get { return Application.QuitRequested; } }
+
 		// Ends the game: OnApplicationQuit to every live script.
 		public static void Quit() { PlayerLoop.Quit(); }
 

@@ -15,12 +15,15 @@ namespace UnityEngine
 		public bool simulated = true;
 		[NonSerialized] Vector2 m_Velocity;
 		[NonSerialized] internal float m_ForceX, m_ForceY;
+		// How long the body has been at rest; past Physics2D.TimeToSleep it sleeps and gets no Stay messages.
+		[NonSerialized] internal float m_RestTime;
 
-		public Vector2 velocity { get { return m_Velocity; } set { m_Velocity = value; } }
+		public Vector2 velocity { get { return m_Velocity; } set { m_Velocity = value; if (value != Vector2.zero) m_RestTime = 0f; } }
+		internal bool IsSleeping { get { return m_RestTime >= Physics2D.TimeToSleep; } }
 
 		// Force mode: the forces added until the next physics step change the velocity then by
 		// force / mass * dt (the mass is 1). Kinematic bodies ignore them.
-		public void AddForce(Vector2 force) { m_ForceX += force.x; m_ForceY += force.y; }
+		public void AddForce(Vector2 force) { m_ForceX += force.x; m_ForceY += force.y; m_RestTime = 0f; }
 	}
 
 	// Colliders are axis-aligned: the box is the world bounding box of the transformed local box
@@ -406,7 +409,9 @@ namespace UnityEngine
 				if (!b.simulated || b.isKinematic) continue;
 				Vector2 v = b.velocity;
 				v = new Vector2(v.x + fx * dt, v.y + (Gravity * b.gravityScale + fy) * dt);
+				float rest = b.m_RestTime;
 				b.velocity = v;
+				b.m_RestTime = rest;
 				Vector3 p = starts[i];
 				b.transform.position = new Vector3(p.x + v.x * dt, p.y + v.y * dt, p.z);
 			}
@@ -417,6 +422,13 @@ namespace UnityEngine
 				Rigidbody2D b = bodies[i];
 				if (b == null || !b.simulated || b.isKinematic) continue;
 				Resolve(b, starts[i], all);
+			}
+			for (int i = 0; i < bodies.Length; i++)
+			{
+				Rigidbody2D b = bodies[i];
+				if (b == null) continue;
+				bool still = b.velocity.sqrMagnitude < 1e-4f && (b.transform.position - starts[i]).sqrMagnitude < 1e-6f;
+				b.m_RestTime = still ? b.m_RestTime + dt : 0f;
 			}
 
 			SendMessages(FindPairs(all));
@@ -526,6 +538,13 @@ namespace UnityEngine
 
 		static bool Alive(Collider2D c) { return c != null && c.gameObject.activeInHierarchy; }
 
+		internal const float TimeToSleep = 0.5f;
+		static bool Sleeping(Collider2D c)
+		{
+			Rigidbody2D body = c != null ? c.attachedRigidbody : null;
+			return body == null || body.IsSleeping;
+		}
+
 		// Exit for the pairs of the last step that are gone, then Enter or Stay for the current ones.
 		static void SendMessages(List<PairInfo> current)
 		{
@@ -538,6 +557,7 @@ namespace UnityEngine
 			foreach (PairInfo p in current)
 			{
 				bool stay = before.Contains(p);
+				if (stay && Sleeping(p.A) && Sleeping(p.B)) continue;
 				if (p.Trigger) Send(p, stay ? "OnTriggerStay2D" : "OnTriggerEnter2D", true);
 				else Send(p, stay ? "OnCollisionStay2D" : "OnCollisionEnter2D", true);
 			}

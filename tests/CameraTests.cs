@@ -18,7 +18,7 @@ public class CameraTests : GameTest
 		return s;
 	}
 
-	// The root's managers, with the camera effects manager under MagiManageLevels.
+	// The root's managers, with two setups for the camera effects manager under MagiManageLevels.
 	void Root(MagiLevelState start)
 	{
 		sky0 = Placeholders.Material("sky0");
@@ -27,8 +27,9 @@ public class CameraTests : GameTest
 		new GameObject("MagiSave").AddComponent<MagiSave>();
 		RootScene.Music();
 		MagiManageLevels levels = RootScene.Levels(start);
-		Wiring.Child(levels.transform, "CameraLevels").AddComponent<MagiCameraLevels>()
-			.Set("levelsSetup", new[] { Setup(sky0, false, false, false, false), Setup(sky1, true, true, true, true) });
+		MagiCameraLevels effects = levels.GetComponentInChildren<MagiCameraLevels>(true);
+		if (effects == null) effects = Wiring.Child(levels.transform, "MagiCameraLevels").AddComponent<MagiCameraLevels>();
+		effects.Set("levelsSetup", new[] { Setup(sky0, false, false, false, false), Setup(sky1, true, true, true, true) });
 	}
 
 	// A level's main camera with its image effects; the effects start as the opposite of setup 1.
@@ -257,5 +258,43 @@ public class CameraTests : GameTest
 		target.position = new Vector3(30, 0, 0);
 		Frames(80);
 		Assert.Equal(0f, main.transform.position.y, 1);
+	}
+
+	[Fact]
+	public void CameraZones_AttractAndZoomWhileHeroInside()
+	{
+		Transform focus = null;
+		MagiHero hero = PropLevel.Build(() =>
+		{
+			GameObject a = PropLevel.Trigger("ZoneA", new Vector3(10, 4), new Vector2(4, 8));
+			focus = Wiring.Child(a.transform, "Focus", new Vector3(0, 4)).transform;
+			a.AddComponent<MagiCameraZone>().m_target = focus.gameObject;
+			MagiCameraZone b = PropLevel.Trigger("ZoneB", new Vector3(20, 4), new Vector2(10, 8)).AddComponent<MagiCameraZone>();
+			b.m_UseZoom = true;
+			b.m_Zoom = AnimationCurve.Linear(0, 0.5f, 1, 1.5f);
+		});
+		PropLevel.Play();
+		Camera main = Camera.main;
+		Frames(60);
+		Assert.Null(MagiCameraZone.getCurrent());
+		Assert.Equal(0f, main.transform.position.x, 1);
+
+		hero.transform.position = new Vector3(10, 3.2f);
+		Frames(60);
+		Assert.Equal("ZoneA", MagiCameraZone.getCurrent().name);
+		Assert.Equal(10f, main.transform.position.x, 1);
+		Assert.Equal(8f, main.transform.position.y, 1);
+		Assert.Equal(60f, main.fieldOfView, 3);
+
+		hero.transform.position = new Vector3(22.5f, 3.2f);
+		Frames(60);
+		Assert.Equal("ZoneB", MagiCameraZone.getCurrent().name);
+		Assert.Equal(22.5f, main.transform.position.x, 1);
+		Assert.Equal(75f, main.fieldOfView, 2);
+
+		hero.transform.position = new Vector3(35, 3.2f);
+		Frames(5);
+		Assert.Null(MagiCameraZone.getCurrent());
+		Assert.Equal(60f, main.fieldOfView, 3);
 	}
 }

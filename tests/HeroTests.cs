@@ -19,7 +19,7 @@ public class HeroTests : GameTest
 	bool Grounded { get { return hero.Get<bool>("m_Grounded"); } }
 	GameObject Look { get { return hero.transform.Find("Hero").gameObject; } }
 
-	/// <summary>Root managers (the level opened on its own), camera, HUD, hero, floor and board; then Play (Tab).</summary>
+	/// <summary>Root managers (the level opened on its own), camera, HUD, hero, floor and board; then Play.</summary>
 	void Level(System.Action props = null)
 	{
 		typeof(Observer).GetField("_single", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
@@ -40,7 +40,8 @@ public class HeroTests : GameTest
 			if (props != null) props();
 		});
 		Frames(2);
-		Press(KeyCode.Tab);
+		MagiPainter2.Single.OnStartClick();
+		Frames(2);
 		Assert.False(MagiPainter2.Single.IsPaintActive);
 	}
 

@@ -1,6 +1,7 @@
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -40,6 +41,8 @@ public class MenuTests : GameTest
 		Host.HoldMouse(0, false);
 		Frames(1);
 	}
+
+	static bool[] Shown(GameObject[] all) { return System.Array.ConvertAll(all, g => g.activeSelf); }
 
 	static GameObject Layer(string name)
 	{
@@ -269,7 +272,7 @@ public class MenuTests : GameTest
 		GameObject[] pages = new GameObject[3];
 		Button next = null, prev = null;
 		Canvas prompt = null;
-		Host.RegisterScene("map", () => new GameObject("MapMarker"));
+		TestRoot.Scene("map");
 		LoadScene("root", () =>
 		{
 			TestRoot.Build(MagiLevelState.None).m_WorldMapName = "map";
@@ -288,11 +291,11 @@ public class MenuTests : GameTest
 		Frames(1);
 		Assert.False(prompt.enabled);
 		Assert.False(prev.interactable);
-		Assert.Equal(new[] { true, false, false }, System.Array.ConvertAll(pages, p => p.activeSelf));
+		Assert.Equal(new[] { true, false, false }, Shown(pages));
 
 		Click(100, 100);
 		Assert.True(prev.interactable);
-		Assert.Equal(new[] { false, true, false }, System.Array.ConvertAll(pages, p => p.activeSelf));
+		Assert.Equal(new[] { false, true, false }, Shown(pages));
 		Click(100, 100);
 		Click(100, 100);
 		Assert.True(prompt.enabled);
@@ -306,13 +309,13 @@ public class MenuTests : GameTest
 		Assert.False(prompt.enabled);
 		Assert.True(next.interactable && prev.interactable);
 		for (int i = 0; i < 4; i++) tuto.BtnPrev_press();
-		Assert.Equal(new[] { true, false, false }, System.Array.ConvertAll(pages, p => p.activeSelf));
+		Assert.Equal(new[] { true, false, false }, Shown(pages));
 		tuto.BtnNext_press();
 		Assert.True(pages[1].activeSelf);
 
 		tuto.Btn_Yes_Press();
 		Frames(5);
-		Assert.Equal("map", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+		Assert.Equal("map", SceneManager.GetActiveScene().name);
 		Assert.Equal(MagiLevelState.WorldMap, MagiManageLevels.Single.State);
 	}
 
@@ -327,20 +330,19 @@ public class MenuTests : GameTest
 			nav = new GameObject("Quality").AddComponent<QualitySettingsNavigation>().Set("SettingsTexts", texts);
 		});
 		Frames(1);
-		bool[] Shown() => System.Array.ConvertAll(texts, t => t.activeSelf);
-		Assert.Equal(new[] { true, false, false }, Shown());
+		Assert.Equal(new[] { true, false, false }, Shown(texts));
 
 		Assert.Equal(2, nav.PreviousQuality());
-		Assert.Equal(new[] { false, false, true }, Shown());
+		Assert.Equal(new[] { false, false, true }, Shown(texts));
 		Assert.Equal(0, nav.NextQuality());
 		Assert.Equal(1, nav.NextQuality());
-		Assert.Equal(new[] { false, true, false }, Shown());
+		Assert.Equal(new[] { false, true, false }, Shown(texts));
 		nav.SetQuality(0);
 		Assert.Equal(0, nav.GetQuality());
-		Assert.Equal(new[] { true, false, false }, Shown());
+		Assert.Equal(new[] { true, false, false }, Shown(texts));
 
 		nav.SetQuality(7);
-		Assert.Equal(new[] { false, false, false }, Shown());
+		Assert.Equal(new[] { false, false, false }, Shown(texts));
 		Assert.Equal(-1, nav.NextQuality());
 
 		var empty = new GameObject("Empty").AddComponent<QualitySettingsNavigation>().Set("SettingsTexts", new GameObject[0]);
@@ -351,8 +353,8 @@ public class MenuTests : GameTest
 	[Fact]
 	public void PassOnCancel_LoadsNextSceneThroughManager()
 	{
-		Host.RegisterScene("intro", () => new GameObject("Skip").AddComponent<PassOnCancel>().GetComponent<LoadSceneCustom>().Set("nextScene", "menu"));
-		Host.RegisterScene("menu", () => new GameObject("MenuMarker"));
+		TestRoot.Scene("intro", () => new GameObject("Skip").AddComponent<PassOnCancel>().GetComponent<LoadSceneCustom>().Set("nextScene", "menu"));
+		TestRoot.Scene("menu");
 		LoadScene("root", () =>
 		{
 			MagiManageLevels levels = TestRoot.Build(MagiLevelState.Intro);
@@ -360,14 +362,14 @@ public class MenuTests : GameTest
 			levels.m_MainMenu = "menu";
 		});
 		Frames(5);
-		Assert.Equal("intro", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+		Assert.Equal("intro", SceneManager.GetActiveScene().name);
 
 		Host.HoldKey(KeyCode.Escape);
 		Frames(5);
-		Assert.Equal("menu", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+		Assert.Equal("menu", SceneManager.GetActiveScene().name);
 		Assert.Equal(MagiLevelState.MainMenu, MagiManageLevels.Single.State);
-		Assert.True(UnityEngine.SceneManagement.SceneManager.GetSceneByName("root").isLoaded);
-		Assert.False(UnityEngine.SceneManagement.SceneManager.GetSceneByName("intro").isLoaded);
+		Assert.True(SceneManager.GetSceneByName("root").isLoaded);
+		Assert.False(SceneManager.GetSceneByName("intro").isLoaded);
 	}
 
 	[Fact]
@@ -380,8 +382,8 @@ public class MenuTests : GameTest
 		Host.HoldKey(KeyCode.Mouse0);
 		Frames(3);
 		Assert.Equal(1, loads);
-		Assert.Equal(1, UnityEngine.SceneManagement.SceneManager.sceneCount);
-		Assert.Equal("next", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+		Assert.Equal(1, SceneManager.sceneCount);
+		Assert.Equal("next", SceneManager.GetActiveScene().name);
 	}
 
 	[Fact]

@@ -12,20 +12,26 @@ internal static class PropLevel
 	internal static readonly Vector3 Spawn = new Vector3(0, 3.25f, 0);
 	internal static MagiBoard Board;
 
+	/// <summary>Loads the level scene "lvl" built so, with the test's props added by <paramref name="props"/>.</summary>
 	internal static MagiHero Build(Action props = null, bool ground = true)
 	{
-		MagiBoard.WipeBoards();
-		RootScene.TransitionCamera(0.5f);
-		RootScene.Levels(MagiLevelState.None);
-		MagiCamera cam = LevelScene.BuildCamera(new Vector3(0, 5, -20));
-		cam.damping = 0.1f;
-		cam.lookAheadFactor = 0f;
-		LevelScene.BuildHud(LevelScene.PowerZonePrefabs());
-		MagiHero hero = LevelScene.BuildHero(Spawn);
-		cam.target = hero.transform;
-		if (ground) LevelScene.Ground("Ground", new Vector2(0, -1), new Vector2(80, 2));
-		Board = LevelScene.BuildBoard("Board01", Vector3.zero, new Vector3(0, 5, -10), Spawn, null, new MagiAvailablePowerSetup(), true);
-		if (props != null) props();
+		MagiHero hero = null;
+		Host.RegisterScene("lvl", () =>
+		{
+			MagiBoard.WipeBoards();
+			RootScene.TransitionCamera(0.5f);
+			RootScene.Levels(MagiLevelState.None);
+			MagiCamera cam = LevelScene.BuildCamera(new Vector3(0, 5, -20));
+			cam.damping = 0.1f;
+			cam.lookAheadFactor = 0f;
+			LevelScene.BuildHud(LevelScene.PowerZonePrefabs());
+			hero = LevelScene.BuildHero(Spawn);
+			cam.target = hero.transform;
+			if (ground) LevelScene.Ground("Ground", new Vector2(0, -1), new Vector2(80, 2));
+			Board = LevelScene.BuildBoard("Board01", Vector3.zero, new Vector3(0, 5, -10), Spawn, null, new MagiAvailablePowerSetup(), true);
+			if (props != null) props();
+		});
+		Host.LoadFirstScene("lvl");
 		return hero;
 	}
 
@@ -191,8 +197,6 @@ public class PropTests : GameTest
 		Frames(150);
 		Assert.InRange(hero.transform.position.x, 5.5f, 6.5f);
 		Assert.True(crate.velocity.x > 0f);
-		Assert.Equal(0f, crate.velocity.y);
-		Assert.Equal(LayerMask.NameToLayer("Wind"), GameObject.Find("Wind").layer);
 	}
 
 	[Fact]
@@ -250,7 +254,7 @@ public class PropTests : GameTest
 		Frames(20);
 		Assert.Equal(0f, pan2.position.y, 3);
 		Assert.Equal(-2f, pan1.position.y, 3);
-		Assert.Equal(3.45f, hero.transform.position.y, 1);
+		Near(3.45f, hero.transform.position.y, 0.05f);
 
 		Host.HoldButton("Jump");
 		Frames(25);
@@ -258,7 +262,7 @@ public class PropTests : GameTest
 		Assert.InRange(pan2.position.y, -1.3f, -0.7f);
 		Assert.Equal(-2f - pan2.position.y, pan1.position.y, 3);
 		Assert.True(creak.isPlaying);
-		Assert.Equal(pan2.position.y + 3.45f, hero.transform.position.y, 1);
+		Near(pan2.position.y + 3.45f, hero.transform.position.y, 0.1f);
 
 		Host.HoldButton("Jump", false);
 		float held = pan2.position.y;

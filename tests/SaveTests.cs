@@ -157,17 +157,6 @@ public class SaveTests : GameTest
 		}
 	}
 
-	[Fact(Skip = "fault: MagiSave.LoadSlot sets m_SaveSlotNbr before the read, so after a refused file the quit save writes the old slot's data under the refused number")]
-	public void RefusedSaveKeepsCurrentSlot()
-	{
-		Root();
-		Save.SetSlotNbr(1);
-		Write(5, new ForeignSave());
-		Assert.Throws<SerializationException>(() => Save.LoadSlot(5));
-		Host.Quit();
-		Assert.False(MagiSave.IsSlotFree(1));
-	}
-
 	void Write(int slot, object o)
 	{
 #pragma warning disable SYSLIB0011

@@ -29,7 +29,7 @@ public class WorldMapTests : GameTest
 		RootScene.Register();
 		WorldMapScene.Register();
 		foreach (string level in new[] { LevelScene.Name, WorldMapScene.SecondLevel, WorldMapScene.Door })
-			Host.RegisterScene(level, () => new GameObject("End").AddComponent<MagiEndLevel>());
+			TestRoot.Scene(level, () => new GameObject("End").AddComponent<MagiEndLevel>());
 		Host.LoadFirstScene(RootScene.Name);
 		RootScene.ChooseSlot(0);
 		if (save != null) save(MagiSave.Single.GameData);
