@@ -263,6 +263,7 @@ namespace UnityEngine
 			RunCoroutines(false);
 			CallAll("LateUpdate");
 			AfterLateUpdate?.Invoke();
+			RenderCameras();
 			CallAll("OnGUI");
 			RunCoroutines(true);
 			foreach (var d in s_PendingDestroys.ToArray())
@@ -270,6 +271,26 @@ namespace UnityEngine
 				if (d.time > Time.time + 1e-5f) continue;
 				s_PendingDestroys.Remove(d);
 				DestroyNow(d.obj);
+			}
+		}
+
+		static RenderTexture s_Source, s_Destination;
+
+		// Nothing is drawn, but the image effects on each enabled camera get OnRenderImage as after rendering.
+		static void RenderCameras()
+		{
+			if (s_Source == null) { s_Source = new RenderTexture(Screen.width, Screen.height, 24); s_Destination = new RenderTexture(Screen.width, Screen.height, 24); }
+			foreach (Camera cam in Object.FindObjectsOfType<Camera>())
+			{
+				if (!cam.enabled) continue;
+				foreach (MonoBehaviour mb in cam.GetComponents<MonoBehaviour>())
+				{
+					if (!mb.enabled || !mb.m_Started) continue;
+					MethodInfo m = mb.GetType().GetMethod("OnRenderImage", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+					if (m == null || m.GetParameters().Length != 2) continue;
+					try { m.Invoke(mb, new object[] { s_Source, s_Destination }); }
+					catch (TargetInvocationException e) { Debug.LogError(e.InnerException.ToString()); }
+				}
 			}
 		}
 

@@ -135,24 +135,12 @@ public class CameraTests : GameTest
 		return (Material)typeof(ImageEffectBase).GetProperty("material", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(g);
 	}
 
-	// The engine calls OnRenderImage after the camera renders; the stand-in has no renderer, so the
-	// test plays that part once a frame.
-	static void Render(GlitchEffect g, int frames)
-	{
-		MethodInfo m = typeof(GlitchEffect).GetMethod("OnRenderImage", BindingFlags.Instance | BindingFlags.NonPublic);
-		for (int i = 0; i < frames; i++)
-		{
-			Frames(1);
-			m.Invoke(g, new object[] { null, null });
-		}
-	}
-
 	GlitchEffect Glitch(float intensity, float color, float flip)
 	{
 		GlitchEffect g = null;
 		LoadScene("lvl", () =>
 		{
-			g = new GameObject("Main Camera").AddComponent<GlitchEffect>();
+			g = new GameObject("Main Camera", typeof(Camera)).AddComponent<GlitchEffect>();
 			g.displacementMap = new[] { new Texture2D(4, 4), new Texture2D(4, 4) };
 			g.glitchSounds = new[] { Placeholders.Clip("glitchA"), Placeholders.Clip("glitchB") };
 			g.glitchThresholdSound = 0f;
@@ -170,7 +158,7 @@ public class CameraTests : GameTest
 	public void Glitch_ParametersDriveBurstsThenNeutral()
 	{
 		GlitchEffect g = Glitch(0.4f, 0.5f, 0.6f);
-		Render(g, 1);
+		Frames(1);
 		Material m = Mat(g);
 		Assert.Equal(0.4f, m.GetFloat("_Intensity"));
 		Assert.Equal(0.5f, m.GetFloat("_ColorIntensity"));
@@ -185,7 +173,7 @@ public class CameraTests : GameTest
 		Assert.True(source.isPlaying);
 		Assert.Contains(source.clip, g.glitchSounds);
 
-		Render(g, 6);
+		Frames(6);
 		Assert.Equal(0f, m.GetFloat("filterRadius"));
 		Assert.Equal(0f, m.GetFloat("flip_up"));
 		Assert.Equal(1f, m.GetFloat("flip_down"));
@@ -196,7 +184,7 @@ public class CameraTests : GameTest
 	public void Glitch_ZeroIntensitiesStayNeutralAndSilent()
 	{
 		GlitchEffect g = Glitch(0f, 0f, 0f);
-		Render(g, 1);
+		Frames(1);
 		Material m = Mat(g);
 		Assert.Equal(0f, m.GetFloat("filterRadius"));
 		Assert.Equal(0f, m.GetFloat("flip_up"));
