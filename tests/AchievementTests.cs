@@ -12,7 +12,7 @@ public class AchievementTests : GameTest
 
 	static void Root(System.Action<MagiSave.SlotData> save = null)
 	{
-		SaveRig.ResetObserver();
+		LevelRig.Reset();
 		LoadScene("root", () =>
 		{
 			SaveRig.Managers();

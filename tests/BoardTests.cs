@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -25,26 +24,24 @@ internal sealed class Heard : Achievement
 
 public class BoardTests : GameTest
 {
-	public BoardTests()
-	{
-		BoardLevel.ResetStatics();
-		MagiWorldManager.SetDatas(string.Empty);
-		MagiWorldManager.SetCubeToRegister(null);
-		typeof(Observer).GetField("_single", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-	}
-
 	static (MagiBoard, MagiBoard) TwoBoards(MagiAvailablePowerSetup second)
 	{
-		MagiBoard b1 = null, b2 = null;
-		LoadScene(BoardLevel.Scene, () =>
+		MagiBoard b2 = null;
+		LevelRig.Build(() =>
 		{
-			BoardLevel.Build();
-			b1 = BoardLevel.Board("Board01", 0, new MagiAvailablePowerSetup { Jet = 1 }, true);
-			b2 = BoardLevel.Board("Board02", 30, second, false);
-			LevelScene.BuildBoardEnd(b1, b2, new Vector3(9, 3, 0), new Vector2(2, 6));
-		});
+			b2 = LevelRig.Board("Board02", 30, second, false, -8);
+			LevelScene.BuildBoardEnd(LevelRig.First, b2, new Vector3(9, 3, 0), new Vector2(2, 6));
+		}, heroX: -8, powers: new MagiAvailablePowerSetup { Jet = 1 });
 		Frames(3);
-		return (b1, b2);
+		return (LevelRig.First, b2);
+	}
+
+	static GameObject Crate(Vector3 at)
+	{
+		GameObject go = Wiring.Child(null, "Crate", at);
+		go.AddComponent<Rigidbody2D>();
+		go.AddComponent<BoxCollider2D>();
+		return go;
 	}
 
 	static void Enter(GameObject who, Vector3 at) { who.transform.position = at; Frames(3); }
@@ -53,10 +50,10 @@ public class BoardTests : GameTest
 	public void BoardEnd_ActivatesNextBoard()
 	{
 		var (b1, b2) = TwoBoards(new MagiAvailablePowerSetup { Dash = 2 });
-		BoardLevel.Pick(MagiPower.Jet);
-		BoardLevel.Paint(new Vector3(2, 3, 0));
+		LevelRig.Pick(MagiPower.Jet);
+		LevelRig.Paint(new Vector3(2, 3, 0));
 		Assert.Single(MagiPowerZone.Painted);
-		BoardLevel.Click(BoardLevel.ScreenOf(MagiPainter2.Single.BtnPlay.transform));
+		LevelRig.Click(MagiPainter2.Single.BtnPlay.transform);
 		Assert.False(MagiPainter2.Single.IsPaintActive);
 
 		Enter(MagiHero.Single.gameObject, new Vector3(9, 3.25f, 0));
@@ -64,8 +61,8 @@ public class BoardTests : GameTest
 		Assert.Equal(22, MagiHero.Single.transform.position.x, 2);
 		Assert.Empty(MagiPowerZone.Painted);
 		Assert.True(MagiPainter2.Single.IsPaintActive);
-		Assert.Equal("2", BoardLevel.Count(MagiPower.Dash));
-		Assert.False(BoardLevel.PowerButton(MagiPower.Jet).gameObject.activeSelf);
+		Assert.Equal("2", LevelRig.Count(MagiPower.Dash));
+		Assert.False(LevelRig.PowerButton(MagiPower.Jet).gameObject.activeSelf);
 		Assert.True(b1.GetComponentInChildren<MagiBoardEnd>().GetComponent<AudioSource>().isPlaying);
 	}
 
@@ -73,9 +70,7 @@ public class BoardTests : GameTest
 	public void BoardEnd_OnlyHeroOnItsBoard_EmptyBarKeepsEraser()
 	{
 		var (b1, b2) = TwoBoards(new MagiAvailablePowerSetup());
-		var box = new GameObject("Crate");
-		box.AddComponent<Rigidbody2D>();
-		box.AddComponent<BoxCollider2D>();
+		GameObject box = Crate(Vector3.zero);
 		Enter(box, new Vector3(9, 3, 0));
 		Assert.Same(b1, MagiBoard.GetCurrent());
 		Object.DestroyImmediate(box);
@@ -88,7 +83,7 @@ public class BoardTests : GameTest
 			Assert.Same(b2, MagiBoard.GetCurrent());
 			Assert.Equal(9, MagiHero.Single.transform.position.x, 2);
 
-			BoardLevel.Click(BoardLevel.ScreenOf(MagiPainter2.Single.PowerUIRoot.transform.Find("Eraser")));
+			LevelRig.Click(LevelRig.Eraser);
 			Assert.True(MagiPainter2.Single.isErasing);
 			Assert.False(log.Text.Contains("Exception"), log.Text);
 		}
@@ -102,20 +97,20 @@ public class BoardTests : GameTest
 		LoadScene(RootScene.Name, RootScene.Build);
 		RootScene.ChooseSlot(0);
 		Frames(60);
-		Assert.Equal(WorldMapScene.Name, SceneManager.GetActiveScene().name);
+		Assert.Equal(WorldMapScene.Name, Active);
 		Achievement finish = new Achievement_LevelFinish("TEST_L1", LevelScene.Name);
 		Observer.AddWatcher(finish);
 
 		MagiManageLevels.Single.LoadLevel(LevelScene.Name, 1, 0, TransitionCamera.ETransition.None);
 		Frames(60);
-		Assert.Equal(LevelScene.Name, SceneManager.GetActiveScene().name);
+		Assert.Equal(LevelScene.Name, Active);
 		GameObject hero = MagiHero.Single.gameObject;
 		Enter(hero, GameObject.Find("Cube01").transform.position + new Vector3(0, 1.5f, 0));
 		Assert.Null(GameObject.Find("Cube01"));
 		Enter(hero, Object.FindObjectOfType<MagiEndLevel>().transform.position);
 		Frames(120);
 
-		Assert.Equal(WorldMapScene.Name, SceneManager.GetActiveScene().name);
+		Assert.Equal(WorldMapScene.Name, Active);
 		MagiSave.WorldMapData map = MagiSave.Single.GameData.WorldMapData;
 		Assert.Contains(LevelScene.Name, map.CompletWaypoints);
 		Assert.Contains(WorldMapScene.SecondLevel, map.UnlockedWaypoints);
@@ -130,26 +125,19 @@ public class BoardTests : GameTest
 	{
 		Host.RegisterScene(WorldMapScene.Name, () => new GameObject("MapMarker"));
 		MagiEndLevel end = null;
-		LoadScene(BoardLevel.Scene, () =>
-		{
-			BoardLevel.Build();
-			BoardLevel.Board("Board01", 0, new MagiAvailablePowerSetup(), true);
-			end = LevelScene.BuildEndLevel(new Vector3(6, 3, 0), new Vector2(2, 6));
-		});
+		LevelRig.Build(() => end = LevelScene.BuildEndLevel(new Vector3(6, 3, 0), new Vector2(2, 6)), heroX: -8);
 		Frames(3);
 		Heard heard = Heard.Watch(Trigger.LevelFinish);
-		var box = new GameObject("Crate");
-		box.AddComponent<Rigidbody2D>();
-		box.AddComponent<BoxCollider2D>();
+		GameObject box = Crate(Vector3.zero);
 		Enter(box, end.transform.position);
 		Assert.Empty(heard.Infos);
 		Object.DestroyImmediate(box);
 
 		Enter(MagiHero.Single.gameObject, end.transform.position);
 		MagiPainter2.Single.OnCheat_FinishLevel();
-		Assert.Equal(new object[] { BoardLevel.Scene }, heard.Infos);
+		Assert.Equal(new object[] { LevelRig.Scene }, heard.Infos);
 		Frames(120);
-		Assert.Equal(WorldMapScene.Name, SceneManager.GetActiveScene().name);
+		Assert.Equal(WorldMapScene.Name, Active);
 		Assert.NotNull(GameObject.Find("MapMarker"));
 	}
 
@@ -163,18 +151,16 @@ public class BoardTests : GameTest
 			var portal = new GameObject("Portal");
 			portal.AddComponent<BoxCollider2D>().isTrigger = true;
 			portal.AddComponent<EndOfPrototype>().NextSceneName = "next";
-			var crate = Wiring.Child(null, "Crate", new Vector3(0, 4, 0));
-			crate.AddComponent<Rigidbody2D>();
-			crate.AddComponent<BoxCollider2D>();
+			Crate(new Vector3(0, 4, 0));
 		});
 		Frames(1);
 		string save = MagiUtils.GetGameSavePath(SceneManager.GetActiveScene());
 		Directory.CreateDirectory(DataPath);
 		File.WriteAllText(save, "layout");
 		Frames(10);
-		Assert.Equal("proto", SceneManager.GetActiveScene().name);
+		Assert.Equal("proto", Active);
 		Frames(50);
-		Assert.Equal("next", SceneManager.GetActiveScene().name);
+		Assert.Equal("next", Active);
 		Assert.NotNull(GameObject.Find("NextMarker"));
 		Assert.False(File.Exists(save));
 	}

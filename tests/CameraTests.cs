@@ -23,10 +23,7 @@ public class CameraTests : GameTest
 	{
 		sky0 = Placeholders.Material("sky0");
 		sky1 = Placeholders.Material("sky1");
-		RootScene.TransitionCamera(0.5f);
-		new GameObject("MagiSave").AddComponent<MagiSave>();
-		RootScene.Music();
-		MagiManageLevels levels = RootScene.Levels(start);
+		MagiManageLevels levels = TestRoot.Build(start);
 		MagiCameraLevels effects = levels.GetComponentInChildren<MagiCameraLevels>(true);
 		if (effects == null) effects = Wiring.Child(levels.transform, "MagiCameraLevels").AddComponent<MagiCameraLevels>();
 		effects.Set("levelsSetup", new[] { Setup(sky0, false, false, false, false), Setup(sky1, true, true, true, true) });
@@ -76,7 +73,7 @@ public class CameraTests : GameTest
 		Frames(2);
 		MagiManageLevels.Single.LoadLevel("lvl", 0, 0, TransitionCamera.ETransition.None);
 		Frames(5);
-		Assert.Equal("lvl", SceneManager.GetActiveScene().name);
+		Assert.Equal("lvl", Active);
 		AssertSetup1();
 		Assert.True(which == null);
 	}
@@ -197,7 +194,6 @@ public class CameraTests : GameTest
 	// A main camera following a target, and a default board with camera limits at y -5 and x 10.
 	MagiBoard FollowScene(out Transform target, out Camera main)
 	{
-		MagiBoard.WipeBoards();
 		Transform t = null;
 		Camera c = null;
 		MagiBoard board = null;
@@ -252,16 +248,16 @@ public class CameraTests : GameTest
 	public void CameraZones_AttractAndZoomWhileHeroInside()
 	{
 		Transform focus = null;
-		MagiHero hero = PropLevel.Build(() =>
+		MagiHero hero = LevelRig.Build(() =>
 		{
-			GameObject a = PropLevel.Trigger("ZoneA", new Vector3(10, 4), new Vector2(4, 8));
+			GameObject a = LevelRig.Trigger("ZoneA", new Vector3(10, 4), new Vector2(4, 8));
 			focus = Wiring.Child(a.transform, "Focus", new Vector3(0, 4)).transform;
 			a.AddComponent<MagiCameraZone>().m_target = focus.gameObject;
-			MagiCameraZone b = PropLevel.Trigger("ZoneB", new Vector3(20, 4), new Vector2(10, 8)).AddComponent<MagiCameraZone>();
+			MagiCameraZone b = LevelRig.Trigger("ZoneB", new Vector3(20, 4), new Vector2(10, 8)).AddComponent<MagiCameraZone>();
 			b.m_UseZoom = true;
 			b.m_Zoom = AnimationCurve.Linear(0, 0.5f, 1, 1.5f);
 		});
-		PropLevel.Play();
+		LevelRig.Play();
 		Camera main = Camera.main;
 		Frames(60);
 		Assert.Null(MagiCameraZone.getCurrent());

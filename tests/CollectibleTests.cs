@@ -21,17 +21,17 @@ public class CollectibleTests : GameTest
 	{
 		MagiCollectibles cube = null;
 		MagiBoard board2 = null;
-		MagiHero hero = PropLevel.Build(() =>
+		MagiHero hero = LevelRig.Build(() =>
 		{
 			cube = LevelScene.BuildCube("Cube01", new Vector3(4, 2, 0));
-			board2 = LevelScene.BuildBoard("Board02", new Vector3(30, 0), new Vector3(30, 5, -10), new Vector3(30, 3.25f), null, new MagiAvailablePowerSetup(), false);
-			LevelScene.BuildBoardEnd(PropLevel.Board, board2, new Vector3(10, 3), new Vector2(1, 6));
+			board2 = LevelRig.Board("Board02", 30, new MagiAvailablePowerSetup(), false);
+			LevelScene.BuildBoardEnd(LevelRig.First, board2, new Vector3(10, 3), new Vector2(1, 6));
 		});
 		MagiPainter2 painter = MagiPainter2.Single;
-		PropLevel.Play();
+		LevelRig.Play();
 		Assert.Same(painter.CollectibleSilouette, Slot(0));
 
-		PropLevel.WalkUntil(KeyCode.RightArrow, () => cube.Collected);
+		LevelRig.WalkUntil(KeyCode.RightArrow, () => cube.Collected);
 		Frames(2);
 		Assert.True(cube.Collected);
 		Assert.False(cube.gameObject.activeSelf);
@@ -42,8 +42,8 @@ public class CollectibleTests : GameTest
 		Assert.True(cube.gameObject.activeSelf);
 		Assert.Same(painter.CollectibleSilouette, Slot(0));
 
-		PropLevel.Play();
-		PropLevel.WalkUntil(KeyCode.RightArrow, () => MagiBoard.GetCurrent() == board2);
+		LevelRig.Play();
+		LevelRig.WalkUntil(KeyCode.RightArrow, () => MagiBoard.GetCurrent() == board2);
 		Assert.Same(board2, MagiBoard.GetCurrent());
 		Assert.True(cube.Collected);
 		Reload();
@@ -56,13 +56,7 @@ public class CollectibleTests : GameTest
 	public void Cube_InSaveStartsCollected()
 	{
 		MagiCollectibles saved = null, other = null;
-		LoadScene("root", () =>
-		{
-			RootScene.TransitionCamera(0.5f);
-			new GameObject("MagiSave").AddComponent<MagiSave>();
-			RootScene.Music();
-			RootScene.Levels(MagiLevelState.None);
-		});
+		LoadScene("root", () => TestRoot.Build(MagiLevelState.None));
 		MagiSave.Single.SetSlotNbr(0);
 		var data = new MagiCollectibles.CollectiblesData(MagiCollectibles.MagiCollectiblesType.Cube, "lvl", "Cube01");
 		MagiSave.Single.AddCollectibles(data);
@@ -70,12 +64,11 @@ public class CollectibleTests : GameTest
 
 		Host.RegisterScene("lvl", () =>
 		{
-			MagiBoard.WipeBoards();
 			MagiCamera cam = LevelScene.BuildCamera(new Vector3(0, 5, -20));
 			LevelScene.BuildHud(LevelScene.PowerZonePrefabs());
-			cam.target = LevelScene.BuildHero(PropLevel.Spawn).transform;
+			cam.target = LevelScene.BuildHero(LevelRig.Spawn).transform;
 			LevelScene.Ground("Ground", new Vector2(0, -1), new Vector2(80, 2));
-			LevelScene.BuildBoard("Board01", Vector3.zero, new Vector3(0, 5, -10), PropLevel.Spawn, null, new MagiAvailablePowerSetup(), true);
+			LevelRig.Board("Board01", 0, new MagiAvailablePowerSetup(), true);
 			saved = LevelScene.BuildCube("Cube01", new Vector3(4, 2, 0));
 			other = LevelScene.BuildCube("Cube02", new Vector3(8, 2, 0));
 		});
@@ -106,7 +99,7 @@ public class CollectibleTests : GameTest
 			MagiBoard.WipeBoards();
 			new GameObject("MagiSave").AddComponent<MagiSave>();
 			RootScene.Music();
-			MagiBoard board = LevelScene.BuildBoard("Board01", Vector3.zero, new Vector3(0, 5, -10), PropLevel.Spawn, null, new MagiAvailablePowerSetup(), true);
+			MagiBoard board = LevelRig.Board("Board01", 0, new MagiAvailablePowerSetup(), true);
 			first = Wiring.Child(board.transform, "Clue1", new Vector3(3, 2)).AddComponent<SpriteRenderer>();
 			second = Wiring.Child(board.transform, "Clue2", new Vector3(6, 2)).AddComponent<SpriteRenderer>();
 			board.Clues = new[] { first.gameObject, second.gameObject };

@@ -5,24 +5,15 @@ using Xunit;
 /// <summary>Level pieces built as a scene holds them: solid boxes and enemies with their probes.</summary>
 static class EnemyRig
 {
-	public static GameObject Box(string name, Vector2 pos, Vector2 size, string layer = MagiUtils.LayerGround)
-	{
-		var go = new GameObject(name);
-		go.transform.position = pos;
-		go.layer = LayerMask.NameToLayer(layer);
-		go.AddComponent<BoxCollider2D>().size = size;
-		return go;
-	}
-
 	/// <summary>A 1x1 enemy body ("enm_" + type name) with its sound, animator and sprite.</summary>
 	public static T Enemy<T>(string name, Vector2 pos, bool hurtbox = false, float height = 1) where T : MagiEnemy
 	{
 		var size = new Vector2(1, height);
-		GameObject go = hurtbox ? new GameObject(MagiDbConstant.enm_prefix + name) : Box(MagiDbConstant.enm_prefix + name, pos, size, MagiUtils.LayerEnemies);
+		GameObject go = hurtbox ? new GameObject(MagiDbConstant.enm_prefix + name) : LevelRig.Box(MagiDbConstant.enm_prefix + name, pos, size, MagiUtils.LayerEnemies);
 		if (hurtbox)
 		{
 			go.transform.position = pos;
-			Box("Hurtbox", pos, size, MagiUtils.LayerEnemies).transform.SetParent(go.transform, true);
+			LevelRig.Box("Hurtbox", pos, size, MagiUtils.LayerEnemies).transform.SetParent(go.transform, true);
 		}
 		go.tag = MagiUtils.TagEnemy;
 		go.AddComponent<Rigidbody2D>();
@@ -110,10 +101,6 @@ static class EnemyRig
 		return live;
 	}
 
-	public static void ResetObserver()
-	{
-		typeof(Observer).GetField("_single", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
-	}
 }
 
 public class EnemyTests : GameTest
@@ -122,36 +109,13 @@ public class EnemyTests : GameTest
 
 	static float Life(object o) { return o.Get<float>("m_CurLifePoints"); }
 
-	/// <summary>LevelScene's camera, HUD, hero (pivot at (0, 3.25), feet on the floor's top at y 0) and board, with the props.</summary>
-	static MagiHero Level(System.Action props)
-	{
-		MagiHero hero = null;
-		MagiBoard.WipeBoards();
-		EnemyRig.ResetObserver();
-		LoadScene("lvl", () =>
-		{
-			RootScene.TransitionCamera(0.05f);
-			new GameObject("AutoLoadRoot").AddComponent<AutoLoadRoot>();
-			RootScene.Levels(MagiLevelState.Level);
-			RootScene.EventSystem();
-			MagiCamera camera = LevelScene.BuildCamera(new Vector3(0, 5, -20));
-			LevelScene.BuildHud(LevelScene.PowerZonePrefabs());
-			hero = LevelScene.BuildHero(new Vector3(0, 3.25f, 0));
-			camera.target = hero.transform;
-			LevelScene.Ground("Floor", new Vector2(0, -1), new Vector2(40, 2));
-			LevelScene.BuildBoard("Board", Vector3.zero, new Vector3(0, 5, -10), hero.transform.position, null, new MagiAvailablePowerSetup(), true);
-			props();
-		});
-		return hero;
-	}
-
 	[Fact]
 	public void RusherChargesAndStunsAtWall()
 	{
 		MagiEnemyB enemy = null;
-		Level(() =>
+		LevelRig.Build(() =>
 		{
-			EnemyRig.Box("Wall", new Vector2(-1.5f, 1.5f), new Vector2(1, 3));
+			LevelRig.Box("Wall", new Vector2(-1.5f, 1.5f), new Vector2(1, 3));
 			enemy = EnemyRig.Enemy<MagiEnemyB>("TypeB", new Vector2(-4, 0.5f));
 			enemy.LifePoints = 3;
 			enemy.m_rushDelay = 0.3f;
@@ -186,7 +150,7 @@ public class EnemyTests : GameTest
 	{
 		MagiEnemyShooter enemy = null;
 		MagiWeapon gun = null;
-		MagiHero hero = Level(() =>
+		MagiHero hero = LevelRig.Build(() =>
 		{
 			enemy = EnemyRig.Enemy<MagiEnemyShooter>("TypeC", new Vector2(6, 1.5f), false, 3);
 			enemy.LifePoints = 2;
@@ -230,7 +194,7 @@ public class EnemyTests : GameTest
 	public void PopUpShowsAndHides()
 	{
 		MagiEnemyD enemy = null;
-		MagiHero hero = Level(() => enemy = PopUp("TypeD", new Vector2(10, 0.5f)));
+		MagiHero hero = LevelRig.Build(() => enemy = PopUp("TypeD", new Vector2(10, 0.5f)));
 		GameObject body = enemy.m_BodyRender.gameObject;
 		Assert.False(body.activeSelf);
 		Frames(1);
@@ -255,8 +219,8 @@ public class EnemyTests : GameTest
 		MagiEnemy enemy = null;
 		LoadScene("lvl", () =>
 		{
-			EnemyRig.Box("Ground", new Vector2(0, 0), new Vector2(10, 1));
-			EnemyRig.Box("Wall", new Vector2(-4, 1.5f), new Vector2(1, 2));
+			LevelRig.Box("Ground", new Vector2(0, 0), new Vector2(10, 1));
+			LevelRig.Box("Wall", new Vector2(-4, 1.5f), new Vector2(1, 2));
 			enemy = EnemyRig.Enemy<MagiEnemy>("TypeA", new Vector2(0, 1));
 			EnemyRig.Walk(enemy, 2f);
 		});
@@ -285,7 +249,7 @@ public class EnemyTests : GameTest
 		MagiEnemy enemy = null;
 		LoadScene("lvl", () =>
 		{
-			EnemyRig.Box("Ground", new Vector2(0, 0), new Vector2(40, 1));
+			LevelRig.Box("Ground", new Vector2(0, 0), new Vector2(40, 1));
 			enemy = EnemyRig.Enemy<MagiEnemy>("TypeA_Small", new Vector2(0, 1));
 			EnemyRig.Jump(enemy, 0.5f, new Vector2(2, 6));
 		});
@@ -305,13 +269,12 @@ public class EnemyTests : GameTest
 	[Fact]
 	public void KillNotifies()
 	{
-		EnemyRig.ResetObserver();
 		var watcher = new Achievement_Destroy_Enemies("KILL", 1);
 		Observer.single.Get<List<List<Achievement>>>("watchers")[(int)Observer.AchievementTrigger.ennemyKill].Add(watcher);
 		MagiEnemy enemy = null;
 		LoadScene("lvl", () =>
 		{
-			EnemyRig.Box("Ground", new Vector2(0, 0), new Vector2(10, 1));
+			LevelRig.Box("Ground", new Vector2(0, 0), new Vector2(10, 1));
 			enemy = EnemyRig.Enemy<MagiEnemy>("TypeA", new Vector2(0, 1));
 			enemy.LifePoints = 2;
 			var fx = Host.NewPrefab("DeathFx");

@@ -18,6 +18,7 @@ public abstract class GameTest : IDisposable
 		DataPath = Path.Combine(Path.GetTempPath(), "magi-tests", Guid.NewGuid().ToString("N"));
 		Environment.SetEnvironmentVariable("MAGI_DATA_PATH", DataPath);
 		Host.Reset();
+		LevelRig.Reset();
 	}
 
 	public void Dispose()
@@ -34,4 +35,6 @@ public abstract class GameTest : IDisposable
 	}
 
 	protected static void Frames(int count) { Host.RunFrames(count); }
+
+	protected static string Active { get { return UnityEngine.SceneManagement.SceneManager.GetActiveScene().name; } }
 }

@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -10,8 +9,7 @@ using Xunit;
 /// </summary>
 public class HeroTests : GameTest
 {
-	static readonly Vector3 Spawn = new Vector3(0, 3.25f, 0);
-	GameObject[] zones;
+	static readonly Vector3 Spawn = LevelRig.Spawn;
 	MagiHero hero;
 
 	Rigidbody2D Body { get { return hero.m_RigidBody; } }
@@ -19,43 +17,11 @@ public class HeroTests : GameTest
 	bool Grounded { get { return hero.Get<bool>("m_Grounded"); } }
 	GameObject Look { get { return hero.transform.Find("Hero").gameObject; } }
 
-	/// <summary>Root managers (the level opened on its own), camera, HUD, hero, floor and board; then Play.</summary>
 	void Level(System.Action props = null)
 	{
-		typeof(Observer).GetField("_single", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		MagiBoard.WipeBoards();
-		LoadScene("lvl", () =>
-		{
-			RootScene.TransitionCamera(0.05f);
-			new GameObject("AutoLoadRoot").AddComponent<AutoLoadRoot>();
-			RootScene.Levels(MagiLevelState.Level);
-			RootScene.EventSystem();
-			MagiCamera camera = LevelScene.BuildCamera(new Vector3(0, 5, -20));
-			zones = LevelScene.PowerZonePrefabs();
-			LevelScene.BuildHud(zones);
-			hero = LevelScene.BuildHero(Spawn);
-			camera.target = hero.transform;
-			LevelScene.Ground("Floor", new Vector2(0, -1), new Vector2(40, 2));
-			LevelScene.BuildBoard("Board", Vector3.zero, new Vector3(0, 5, -10), Spawn, null, new MagiAvailablePowerSetup(), true);
-			if (props != null) props();
-		});
-		Frames(2);
-		MagiPainter2.Single.OnStartClick();
-		Frames(2);
+		hero = LevelRig.Build(props, 0.05f, groundEnd: 20);
+		LevelRig.Play();
 		Assert.False(MagiPainter2.Single.IsPaintActive);
-	}
-
-	static void Press(KeyCode key)
-	{
-		Host.HoldKey(key);
-		Frames(1);
-		Host.HoldKey(key, false);
-		Frames(1);
-	}
-
-	MagiPowerZone Zone(MagiPower power, Vector3 at)
-	{
-		return Object.Instantiate(zones[(int)power], at, Quaternion.identity).GetComponent<MagiPowerZone>();
 	}
 
 	[Fact]
@@ -90,11 +56,11 @@ public class HeroTests : GameTest
 	public void Dash_ThrowsHeroForwardForItsDuration()
 	{
 		Level();
-		Zone(MagiPower.Dash, Spawn);
+		LevelRig.Zone(MagiPower.Dash, Spawn);
 		Frames(2);
 		Assert.Equal(MagiPower.Dash, hero.CurrentPowerAtPosition);
 		float x = hero.transform.position.x;
-		Press(KeyCode.Space);
+		LevelRig.Key(KeyCode.Space);
 		Assert.Equal(25f, Body.velocity.x, 3);
 		Frames(30);
 		Assert.InRange(hero.transform.position.x - x, 4.5f, 6f);
@@ -105,17 +71,17 @@ public class HeroTests : GameTest
 	public void Jet_RunsUpOnlyWithGroundUnderTheCheckLine()
 	{
 		Level();
-		Zone(MagiPower.Jet, Spawn);
-		Zone(MagiPower.Jet, new Vector3(19, 3.25f));
+		LevelRig.Zone(MagiPower.Jet, Spawn);
+		LevelRig.Zone(MagiPower.Jet, new Vector3(19, 3.25f));
 		hero.transform.position = new Vector3(19, 3.25f);
 		Frames(2);
-		Press(KeyCode.Space);
+		LevelRig.Key(KeyCode.Space);
 		Frames(10);
 		Assert.InRange(hero.transform.position.y, 3.1f, 3.3f);
 
 		hero.transform.position = Spawn;
 		Frames(2);
-		Press(KeyCode.Space);
+		LevelRig.Key(KeyCode.Space);
 		Frames(10);
 		Assert.True(hero.transform.position.y > Spawn.y + 1.5f);
 		Assert.Equal(0f, Body.velocity.x, 3);
@@ -127,10 +93,10 @@ public class HeroTests : GameTest
 	public void FireAndGrenade_ShootTowardsTheFacing()
 	{
 		Level();
-		Zone(MagiPower.Fire, Spawn);
-		Zone(MagiPower.Grenade, new Vector3(10, 3.25f));
+		LevelRig.Zone(MagiPower.Fire, Spawn);
+		LevelRig.Zone(MagiPower.Grenade, new Vector3(10, 3.25f));
 		Frames(30);
-		Press(KeyCode.Space);
+		LevelRig.Key(KeyCode.Space);
 		MagiBullet bullet = Assert.Single(Object.FindObjectsOfType<MagiBullet>());
 		Assert.Equal("HeroBullet", bullet.name);
 		Frames(5);
@@ -154,13 +120,13 @@ public class HeroTests : GameTest
 	public void Barrier_RisesAheadOnTheGroundOrPulledBackToAWall()
 	{
 		Level(() => LevelScene.Ground("Wall", new Vector2(-7, 3), new Vector2(2, 6)));
-		Zone(MagiPower.Bareer, Spawn);
+		LevelRig.Zone(MagiPower.Bareer, Spawn);
 		hero.transform.position = new Vector3(0, 5.5f);
-		Press(KeyCode.Space);
+		LevelRig.Key(KeyCode.Space);
 		Assert.Empty(Object.FindObjectsOfType<MagiBareer>());
 
 		Frames(30);
-		Press(KeyCode.Space);
+		LevelRig.Key(KeyCode.Space);
 		MagiBareer ahead = Assert.Single(Object.FindObjectsOfType<MagiBareer>());
 		Assert.Equal(10.2f, ahead.transform.position.x, 2);
 		Assert.Equal(0f, ahead.transform.position.y, 2);
@@ -168,7 +134,7 @@ public class HeroTests : GameTest
 
 		hero.Flip();
 		Frames(2);
-		Press(KeyCode.Space);
+		LevelRig.Key(KeyCode.Space);
 		MagiBareer back = Object.FindObjectsOfType<MagiBareer>().Single(b => b != ahead);
 		Assert.Equal(-6f, back.transform.position.x, 2);
 		Assert.Equal(0f, back.transform.position.y, 2);
@@ -180,25 +146,25 @@ public class HeroTests : GameTest
 	public void Teleport_MakesAGatePairUnlessTheOutputIsPainted()
 	{
 		Level();
-		Zone(MagiPower.Teleport, Spawn);
-		MagiPowerZone painted = Zone(MagiPower.Dash, new Vector3(8, 3.25f));
+		LevelRig.Zone(MagiPower.Teleport, Spawn);
+		MagiPowerZone painted = LevelRig.Zone(MagiPower.Dash, new Vector3(8, 3.25f));
 		Frames(2);
-		Press(KeyCode.Space);
+		LevelRig.Key(KeyCode.Space);
 		Assert.Equal(MagiHeroState.SetupTeleport, State);
 		Assert.True(hero.TeleportHandle.activeSelf);
 		Frames(47);
 		Vector3 handle = hero.TeleportHandle.transform.position;
 		Assert.InRange(handle.x - hero.transform.position.x, 7.9f, 8f);
-		Press(KeyCode.Space);
+		LevelRig.Key(KeyCode.Space);
 		Assert.Empty(MagiTeleportGate.All);
 		Assert.Equal(MagiHeroState.None, State);
 		Assert.False(hero.TeleportHandle.activeSelf);
 
 		Object.Destroy(painted.gameObject);
-		Press(KeyCode.Space);
+		LevelRig.Key(KeyCode.Space);
 		Frames(47);
 		handle = hero.TeleportHandle.transform.position;
-		Press(KeyCode.Space);
+		LevelRig.Key(KeyCode.Space);
 		Assert.Equal(2, MagiTeleportGate.All.Count);
 		Frames(2);
 		MagiTeleportGate gate = hero.CurrentOverlappedTeleportGate;
@@ -214,7 +180,7 @@ public class HeroTests : GameTest
 	{
 		Level();
 		Vector3 air = new Vector3(0, 12, 0);
-		Zone(MagiPower.InstantStop, air);
+		LevelRig.Zone(MagiPower.InstantStop, air);
 		hero.transform.position = air;
 		Host.HoldKey(KeyCode.Space);
 		Frames(1);
@@ -236,7 +202,7 @@ public class HeroTests : GameTest
 	public void Demat_HidesAndShieldsHeroWhileHeld()
 	{
 		Level();
-		Zone(MagiPower.Demat, Spawn);
+		LevelRig.Zone(MagiPower.Demat, Spawn);
 		Frames(2);
 		Host.HoldKey(KeyCode.Space);
 		Host.HoldKey(KeyCode.RightArrow);
@@ -260,7 +226,7 @@ public class HeroTests : GameTest
 	public void Heavy_TriplesGravityAndPinsHeroWhileHeld()
 	{
 		Level();
-		Zone(MagiPower.Heavy, Spawn);
+		LevelRig.Zone(MagiPower.Heavy, Spawn);
 		Frames(2);
 		Host.HoldKey(KeyCode.Space);
 		Frames(1);
@@ -301,9 +267,9 @@ public class HeroTests : GameTest
 	public void FallingBelowTheBoard_KillsAndResetsHeroToSpawn()
 	{
 		Level();
-		Zone(MagiPower.Bareer, Spawn);
+		LevelRig.Zone(MagiPower.Bareer, Spawn);
 		Frames(2);
-		Press(KeyCode.Space);
+		LevelRig.Key(KeyCode.Space);
 		Assert.Single(Object.FindObjectsOfType<MagiBareer>());
 
 		hero.transform.position = new Vector3(25, 3.25f);

@@ -14,8 +14,6 @@ public class LegacyPainterTests : GameTest
 	static MagiPainter painter;
 	static MagiBoard board;
 
-	public LegacyPainterTests() { BoardLevel.ResetStatics(); }
-
 	/// <summary>
 	/// The painter with its zone models (children named after the powers, in an inactive folder), the folder
 	/// for painted zones and its restart dialog; a board with the hero, put in paint mode with a budget.
@@ -26,7 +24,7 @@ public class LegacyPainterTests : GameTest
 		{
 			LevelScene.BuildCamera(new Vector3(0, 5, -10)).target = LevelScene.BuildHero(new Vector3(-8, 3.25f, 0)).transform;
 			LevelScene.Ground("Ground", new Vector2(0, -1), new Vector2(40, 2));
-			board = BoardLevel.Board("Board01", 0, new MagiAvailablePowerSetup(), true);
+			board = LevelRig.Board("Board01", 0, new MagiAvailablePowerSetup(), true, -8);
 
 			var go = new GameObject("Painter");
 			GameObject models = Wiring.Child(go.transform, MagiPainter.m_ModelsFolderName);
@@ -57,15 +55,15 @@ public class LegacyPainterTests : GameTest
 		using (var log = new ConsoleLog())
 		{
 			Level(new MagiAvailablePowerSetup { Dash = 1, Jet = 1 });
-			BoardLevel.Click(PowerButton(MagiPower.Jet));
-			BoardLevel.Paint(A);
+			LevelRig.Click(PowerButton(MagiPower.Jet));
+			LevelRig.Paint(A);
 			MagiPowerZone zone = Assert.Single(MagiPowerZone.Painted);
 			Assert.Equal(MagiPower.Jet, zone.Power);
 			Assert.True(Vector2.Distance(A, zone.transform.position) < 0.01f);
 			Assert.Equal(0, Left(MagiPower.Jet));
 			Assert.Equal(1, Left(MagiPower.Dash));
 
-			BoardLevel.Paint(new Vector3(7, 3, 0));
+			LevelRig.Paint(new Vector3(7, 3, 0));
 			Assert.Single(MagiPowerZone.Painted);
 			Assert.False(log.Text.Contains("Exception"), log.Text);
 		}
@@ -75,14 +73,14 @@ public class LegacyPainterTests : GameTest
 	public void LegacyPainter_OverlapAndEraseRefund()
 	{
 		Level(new MagiAvailablePowerSetup { Jet = 2 });
-		BoardLevel.Key(KeyCode.Alpha5);
-		BoardLevel.Paint(A);
-		BoardLevel.Paint(A + new Vector3(1, 0, 0));
+		LevelRig.Key(KeyCode.Alpha5);
+		LevelRig.Paint(A);
+		LevelRig.Paint(A + new Vector3(1, 0, 0));
 		Assert.Single(MagiPowerZone.Painted);
 		Assert.Equal(1, Left(MagiPower.Jet));
 
-		BoardLevel.Key(KeyCode.Alpha1);
-		BoardLevel.Paint(A + new Vector3(0, 0.1f, 0));
+		LevelRig.Key(KeyCode.Alpha1);
+		LevelRig.Paint(A + new Vector3(0, 0.1f, 0));
 		Assert.Empty(MagiPowerZone.Painted);
 		Assert.Equal(2, Left(MagiPower.Jet));
 	}
@@ -93,12 +91,12 @@ public class LegacyPainterTests : GameTest
 		Level(new MagiAvailablePowerSetup { Jet = 1 });
 		GameObject dialog = painter.transform.Find("UI/UI__RestartDialog").gameObject;
 		Assert.False(dialog.activeSelf);
-		BoardLevel.Click(PowerButton(MagiPower.Jet));
-		BoardLevel.Paint(A);
+		LevelRig.Click(PowerButton(MagiPower.Jet));
+		LevelRig.Paint(A);
 
-		BoardLevel.Click(Reset);
+		LevelRig.Click(Reset);
 		Assert.True(dialog.activeSelf);
-		BoardLevel.Click(Start);
+		LevelRig.Click(Start);
 		Assert.False(painter.IsPaintActive);
 		Assert.True(File.Exists(MagiUtils.GetGameSavePath(SceneManager.GetActiveScene())));
 

@@ -1,4 +1,3 @@
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
@@ -7,15 +6,6 @@ using Xunit;
 
 public class MenuTests : GameTest
 {
-	public MenuTests()
-	{
-		UIManager.lastDevice = InputDevice.Keyboard;
-		StandaloneInputModuleCustom.ActivateMouseProcess = true;
-		Cursor.visible = true;
-		typeof(InputManager).GetField("device", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, InputDevice.Keyboard);
-		typeof(InputManager).GetField("frame", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, -1);
-	}
-
 	internal static GameObject Ui(Transform parent, string name, float x = 0, float y = 0)
 	{
 		var go = new GameObject(name, typeof(RectTransform));
@@ -315,7 +305,7 @@ public class MenuTests : GameTest
 
 		tuto.Btn_Yes_Press();
 		Frames(5);
-		Assert.Equal("map", SceneManager.GetActiveScene().name);
+		Assert.Equal("map", Active);
 		Assert.Equal(MagiLevelState.WorldMap, MagiManageLevels.Single.State);
 	}
 
@@ -362,11 +352,11 @@ public class MenuTests : GameTest
 			levels.m_MainMenu = "menu";
 		});
 		Frames(5);
-		Assert.Equal("intro", SceneManager.GetActiveScene().name);
+		Assert.Equal("intro", Active);
 
 		Host.HoldKey(KeyCode.Escape);
 		Frames(5);
-		Assert.Equal("menu", SceneManager.GetActiveScene().name);
+		Assert.Equal("menu", Active);
 		Assert.Equal(MagiLevelState.MainMenu, MagiManageLevels.Single.State);
 		Assert.True(SceneManager.GetSceneByName("root").isLoaded);
 		Assert.False(SceneManager.GetSceneByName("intro").isLoaded);
@@ -383,7 +373,7 @@ public class MenuTests : GameTest
 		Frames(3);
 		Assert.Equal(1, loads);
 		Assert.Equal(1, SceneManager.sceneCount);
-		Assert.Equal("next", SceneManager.GetActiveScene().name);
+		Assert.Equal("next", Active);
 	}
 
 	[Fact]

@@ -1,112 +1,9 @@
-using System;
 using UnityEngine;
 using Xunit;
 
-/// <summary>
-/// A one-board level from LevelScene's pieces, with the root's transition and level manager (a death
-/// or a retry reloads through them): camera (no look-ahead), HUD, hero at the spawn (x 0) and, unless
-/// left out, ground with its top at y 0 from x -40 to 40. The level starts in paint mode: Play leaves it.
-/// </summary>
-internal static class PropLevel
-{
-	internal static readonly Vector3 Spawn = new Vector3(0, 3.25f, 0);
-	internal static MagiBoard Board;
-
-	/// <summary>Loads the level scene "lvl" built so, with the test's props added by <paramref name="props"/>.</summary>
-	internal static MagiHero Build(Action props = null, bool ground = true)
-	{
-		MagiHero hero = null;
-		Host.RegisterScene("lvl", () =>
-		{
-			MagiBoard.WipeBoards();
-			RootScene.TransitionCamera(0.5f);
-			RootScene.Levels(MagiLevelState.None);
-			MagiCamera cam = LevelScene.BuildCamera(new Vector3(0, 5, -20));
-			cam.damping = 0.1f;
-			cam.lookAheadFactor = 0f;
-			LevelScene.BuildHud(LevelScene.PowerZonePrefabs());
-			hero = LevelScene.BuildHero(Spawn);
-			cam.target = hero.transform;
-			if (ground) LevelScene.Ground("Ground", new Vector2(0, -1), new Vector2(80, 2));
-			Board = LevelScene.BuildBoard("Board01", Vector3.zero, new Vector3(0, 5, -10), Spawn, null, new MagiAvailablePowerSetup(), true);
-			if (props != null) props();
-		});
-		Host.LoadFirstScene("lvl");
-		return hero;
-	}
-
-	internal static void Play()
-	{
-		Host.RunFrames(2);
-		MagiPainter2.Single.OnStartClick();
-		Host.RunFrames(10);
-	}
-
-	/// <summary>A zone of that power painted at a point (a copy of the painter's model).</summary>
-	internal static void Paint(MagiPower power, Vector3 at)
-	{
-		UnityEngine.Object.Instantiate(MagiPainter2.Single.m_PowerZoneModels[(int)power], at, Quaternion.identity);
-	}
-
-	internal static void Press(string button)
-	{
-		Host.HoldButton(button);
-		Host.RunFrames(1);
-		Host.HoldButton(button, false);
-		Host.RunFrames(1);
-	}
-
-	/// <summary>Runs frames holding a key until the condition holds (at most <paramref name="max"/>).</summary>
-	internal static void WalkUntil(KeyCode key, Func<bool> done, int max = 300)
-	{
-		Host.HoldKey(key);
-		for (int i = 0; i < max && !done(); i++) Host.RunFrames(1);
-		Host.HoldKey(key, false);
-	}
-
-	internal static GameObject Trigger(string name, Vector3 at, Vector2 size)
-	{
-		GameObject go = Wiring.Child(null, name, at);
-		BoxCollider2D box = go.AddComponent<BoxCollider2D>();
-		box.size = size;
-		box.isTrigger = true;
-		return go;
-	}
-
-	/// <summary>A body tagged as an enemy, floating (no gravity), as the props see enemies.</summary>
-	internal static Rigidbody2D Crate(Vector3 at)
-	{
-		GameObject go = Wiring.Child(null, "Crate", at);
-		go.tag = MagiUtils.TagEnemy;
-		go.AddComponent<BoxCollider2D>().size = new Vector2(0.5f, 0.5f);
-		Rigidbody2D body = go.AddComponent<Rigidbody2D>();
-		body.gravityScale = 0f;
-		return body;
-	}
-
-	internal static GameObject FxGroup(string name)
-	{
-		GameObject go = new GameObject(name);
-		Wiring.Child(go.transform, "Particles").AddComponent<ParticleSystem>();
-		go.SetActive(false);
-		return go;
-	}
-}
-
 public class PropTests : GameTest
 {
-	static int Layer(string name) { return LayerMask.NameToLayer(name); }
-
 	static void Near(float expected, float actual, float tolerance = 0.3f) { Assert.InRange(actual, expected - tolerance, expected + tolerance); }
-
-	static BoxCollider2D Block(string name, Vector3 pos, Vector2 size, string layer = "Ground")
-	{
-		GameObject go = Wiring.Child(null, name, pos);
-		go.layer = Layer(layer);
-		BoxCollider2D box = go.AddComponent<BoxCollider2D>();
-		box.size = size;
-		return box;
-	}
 
 	[Fact]
 	public void Pillar_TravelsBetweenEndsAndBack()
@@ -142,7 +39,7 @@ public class PropTests : GameTest
 	{
 		MagiShadow shadow = null;
 		SpriteRenderer sprite = null;
-		BoxCollider2D ground = null;
+		GameObject ground = null;
 		LoadScene("lvl", () =>
 		{
 			shadow = new GameObject("Shadow").AddComponent<MagiShadow>();
@@ -151,8 +48,8 @@ public class PropTests : GameTest
 			sprite.transform.localScale = new Vector3(2, 1, 1);
 			Wiring.Child(shadow.transform, "ShadowCheckStart");
 			Wiring.Child(shadow.transform, "ShadowCheckEnd", new Vector3(0, -4, 0));
-			ground = Block("Ground", new Vector3(0, -2, 0), new Vector2(10, 2));
-			Block("Wall", new Vector3(0, -0.5f, 0), new Vector2(10, 0.2f), "Default");
+			ground = LevelRig.Box("Ground", new Vector3(0, -2, 0), new Vector2(10, 2));
+			LevelRig.Box("Wall", new Vector3(0, -0.5f, 0), new Vector2(10, 0.2f), "Default");
 		});
 		Frames(2);
 		Assert.Equal(0.75f, sprite.color.a, 3);
@@ -165,7 +62,7 @@ public class PropTests : GameTest
 		Assert.Equal(1.5f, sprite.transform.localScale.x, 3);
 
 		shadow.SetAlphaMultiplier(1f);
-		ground.gameObject.SetActive(false);
+		ground.SetActive(false);
 		Frames(1);
 		Assert.Equal(0f, sprite.color.a);
 		Assert.Equal(0f, sprite.transform.localScale.x);
@@ -173,9 +70,7 @@ public class PropTests : GameTest
 
 	static MagiWind Wind(Vector3 at, Vector2 size, float magnitude, AnimationCurve cycle)
 	{
-		GameObject go = Wiring.Child(null, "Wind", at);
-		go.AddComponent<BoxCollider2D>().size = size;
-		go.GetComponent<BoxCollider2D>().isTrigger = true;
+		GameObject go = LevelRig.Trigger("Wind", at, size);
 		Wiring.Child(go.transform, "FX__Wind").AddComponent<ParticleSystem>();
 		MagiWind wind = go.AddComponent<MagiWind>();
 		wind.m_Magnitude = magnitude;
@@ -188,12 +83,12 @@ public class PropTests : GameTest
 	public void Wind_PushesHeroAndBodiesWhileInside()
 	{
 		Rigidbody2D crate = null;
-		MagiHero hero = PropLevel.Build(() =>
+		MagiHero hero = LevelRig.Build(() =>
 		{
 			Wind(new Vector3(0, 4, 0), new Vector2(10, 8), 5f, AnimationCurve.Linear(0, 1, 1, 1));
-			crate = PropLevel.Crate(new Vector3(0, 7, 0));
+			crate = LevelRig.Crate(new Vector3(0, 7, 0));
 		});
-		PropLevel.Play();
+		LevelRig.Play();
 		Frames(150);
 		Assert.InRange(hero.transform.position.x, 5.5f, 6.5f);
 		Assert.True(crate.velocity.x > 0f);
@@ -203,9 +98,9 @@ public class PropTests : GameTest
 	public void Wind_CalmPhaseOfCycleStopsPushing()
 	{
 		MagiWind wind = null;
-		MagiHero hero = PropLevel.Build(() => wind = Wind(new Vector3(0, 4, 0), new Vector2(40, 8), 5f, AnimationCurve.Linear(0, 1, 1, -1)));
+		MagiHero hero = LevelRig.Build(() => wind = Wind(new Vector3(0, 4, 0), new Vector2(40, 8), 5f, AnimationCurve.Linear(0, 1, 1, -1)));
 		ParticleSystem fx = wind.GetComponentInChildren<ParticleSystem>();
-		PropLevel.Play();
+		LevelRig.Play();
 		Frames(30);
 		float windy = hero.transform.position.x;
 		Assert.True(windy > 0.5f);
@@ -223,10 +118,10 @@ public class PropTests : GameTest
 	static Transform Pan(Transform balance, string name, float x)
 	{
 		GameObject pan = Wiring.Child(balance, name, new Vector3(x, 0));
-		pan.layer = Layer("Ground");
+		pan.layer = LayerMask.NameToLayer(MagiUtils.LayerGround);
 		pan.tag = "ground";
 		pan.AddComponent<BoxCollider2D>().size = new Vector2(3, 0.5f);
-		GameObject magnet = PropLevel.Trigger("Magnet", Vector3.zero, new Vector2(3, 1));
+		GameObject magnet = LevelRig.Trigger("Magnet", Vector3.zero, new Vector2(3, 1));
 		magnet.transform.SetParent(pan.transform, false);
 		magnet.transform.localPosition = new Vector3(0, 0.75f);
 		magnet.AddComponent<MagiBalanceMagnet>();
@@ -240,7 +135,7 @@ public class PropTests : GameTest
 	{
 		Transform pan1 = null, pan2 = null;
 		AudioSource creak = null;
-		MagiHero hero = PropLevel.Build(() =>
+		MagiHero hero = LevelRig.Build(() =>
 		{
 			MagiBalance balance = new GameObject("Balance").AddComponent<MagiBalance>();
 			creak = balance.gameObject.AddComponent<AudioSource>();
@@ -248,9 +143,9 @@ public class PropTests : GameTest
 			balance.audioSources = new[] { creak };
 			pan1 = Pan(balance.transform, "BalancePan1", -6);
 			pan2 = Pan(balance.transform, "BalancePan2", 0);
-		}, false);
-		PropLevel.Paint(MagiPower.Heavy, new Vector3(0, 3.45f));
-		PropLevel.Play();
+		}, groundEnd: 0);
+		LevelRig.Zone(MagiPower.Heavy, new Vector3(0, 3.45f));
+		LevelRig.Play();
 		Frames(20);
 		Assert.Equal(0f, pan2.position.y, 3);
 		Assert.Equal(-2f, pan1.position.y, 3);
@@ -280,13 +175,13 @@ public class PropTests : GameTest
 	[Fact]
 	public void DamageZone_KillsHeroWhoIsResetToSpawn()
 	{
-		MagiHero hero = PropLevel.Build(() =>
+		MagiHero hero = LevelRig.Build(() =>
 		{
-			PropLevel.Trigger("Safe", new Vector3(4, 2), new Vector2(2, 4)).AddComponent<MagiDamageZone>().DamagesPlayer = false;
-			PropLevel.Trigger("Spikes", new Vector3(10, 2), new Vector2(2, 4)).AddComponent<MagiDamageZone>();
+			LevelRig.Trigger("Safe", new Vector3(4, 2), new Vector2(2, 4)).AddComponent<MagiDamageZone>().DamagesPlayer = false;
+			LevelRig.Trigger("Spikes", new Vector3(10, 2), new Vector2(2, 4)).AddComponent<MagiDamageZone>();
 		});
-		PropLevel.Play();
-		PropLevel.WalkUntil(KeyCode.RightArrow, () => hero.Dying);
+		LevelRig.Play();
+		LevelRig.WalkUntil(KeyCode.RightArrow, () => hero.Dying);
 		Assert.True(hero.Dying);
 		Assert.InRange(hero.transform.position.x, 8f, 11f);
 		Assert.Equal(0f, hero.Get<float>("m_CurLifePoints"));
@@ -312,27 +207,27 @@ public class PropTests : GameTest
 	public void TeleportGates_MoveHeroBetweenLinkedGates()
 	{
 		MagiTeleportGate a = null, b = null;
-		MagiHero hero = PropLevel.Build(() =>
+		MagiHero hero = LevelRig.Build(() =>
 		{
 			a = Gate("GateA", new Vector3(0, 3.2f));
 			b = Gate("GateB", new Vector3(15, 3.2f));
 			a.SetOutputGate(b);
 			b.SetOutputGate(a);
 		});
-		PropLevel.Play();
+		LevelRig.Play();
 		Assert.Same(a, hero.CurrentOverlappedTeleportGate);
-		PropLevel.Press("Jump");
+		LevelRig.Press("Jump");
 		Assert.Equal(15f, hero.transform.position.x, 2);
 		Frames(3);
 		Assert.Same(b, hero.CurrentOverlappedTeleportGate);
-		PropLevel.Press("Jump");
+		LevelRig.Press("Jump");
 		Assert.Equal(0f, hero.transform.position.x, 2);
 
-		PropLevel.WalkUntil(KeyCode.RightArrow, () => hero.transform.position.x > 3f);
+		LevelRig.WalkUntil(KeyCode.RightArrow, () => hero.transform.position.x > 3f);
 		Frames(3);
 		Assert.Null(hero.CurrentOverlappedTeleportGate);
 		float x = hero.transform.position.x;
-		PropLevel.Press("Jump");
+		LevelRig.Press("Jump");
 		Assert.Equal(x, hero.transform.position.x, 2);
 
 		MagiManageLevels.Single.ReloadCurrentLevel();
@@ -345,20 +240,20 @@ public class PropTests : GameTest
 	public void BreakCollider_OpensForHeroOnlyAndCloses()
 	{
 		GameObject wall = null, fx = null;
-		MagiHero hero = PropLevel.Build(() =>
+		MagiHero hero = LevelRig.Build(() =>
 		{
 			wall = LevelScene.Ground("Wall", new Vector2(6, 5), new Vector2(1, 10));
-			fx = PropLevel.FxGroup("FxExplosion");
-			BreakCollider breaker = PropLevel.Trigger("Breaker", new Vector3(3, 5), new Vector2(2, 10)).AddComponent<BreakCollider>();
+			fx = LevelRig.FxGroup("FxExplosion");
+			BreakCollider breaker = LevelRig.Trigger("Breaker", new Vector3(3, 5), new Vector2(2, 10)).AddComponent<BreakCollider>();
 			breaker.other = wall;
 			breaker.FxExplosion = fx;
-			PropLevel.Crate(new Vector3(3, 8));
+			LevelRig.Crate(new Vector3(3, 8));
 		});
-		PropLevel.Play();
+		LevelRig.Play();
 		Assert.True(wall.activeSelf);
 		Assert.False(fx.activeSelf);
 
-		PropLevel.WalkUntil(KeyCode.RightArrow, () => hero.transform.position.x > 8f, 120);
+		LevelRig.WalkUntil(KeyCode.RightArrow, () => hero.transform.position.x > 8f, 120);
 		Assert.True(hero.transform.position.x > 8f);
 		Assert.False(wall.activeSelf);
 		Assert.True(fx.activeSelf);

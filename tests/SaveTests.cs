@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Reflection;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Text;
@@ -28,11 +27,6 @@ static class SaveRig
 		music.m_AutoScrolls = new GameObject[0];
 		go.AddComponent<MagiSave>();
 		return go;
-	}
-
-	public static void ResetObserver()
-	{
-		typeof(Observer).GetField("_single", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 	}
 }
 

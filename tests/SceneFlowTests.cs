@@ -2,31 +2,8 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-/// <summary>The root scene's managers (RootScene's pieces) with a chosen start state; "dead" halves last 0.5 s.</summary>
-internal static class TestRoot
-{
-	internal static MagiManageLevels Build(MagiLevelState start)
-	{
-		RootScene.TransitionCamera(0.5f);
-		new GameObject("MagiSave").AddComponent<MagiSave>();
-		RootScene.Music();
-		return RootScene.Levels(start);
-	}
-
-	/// <summary>Registers a scene holding a main camera (as every scene of the game has) and what <paramref name="more"/> adds.</summary>
-	internal static void Scene(string name, System.Action more = null)
-	{
-		Host.RegisterScene(name, () =>
-		{
-			new GameObject(name + "Camera") { tag = "MainCamera" }.AddComponent<Camera>();
-			if (more != null) more();
-		});
-	}
-}
-
 public class SceneFlowTests : GameTest
 {
-	static string Active { get { return SceneManager.GetActiveScene().name; } }
 	static bool Loaded(string name) { return SceneManager.GetSceneByName(name).isLoaded; }
 
 	static void Root(MagiLevelState start, params string[] scenes)
@@ -135,7 +112,6 @@ public class SceneFlowTests : GameTest
 	[Fact]
 	public void ReloadCurrentLevel_ResetsMagiMonoAndReactivatesBoard()
 	{
-		MagiBoard.WipeBoards();
 		MagiBoard first = null, second = null;
 		GameObject wall = null;
 		LoadScene("level1", () =>
@@ -163,7 +139,6 @@ public class SceneFlowTests : GameTest
 	[Fact]
 	public void ReloadCurrentLevel_WithoutBoardOnlyResets()
 	{
-		MagiBoard.WipeBoards();
 		MagiBoard board = null;
 		LoadScene("level1", () =>
 		{

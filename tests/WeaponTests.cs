@@ -1,6 +1,7 @@
 using UnityEngine;
 using Xunit;
 using static EnemyRig;
+using static LevelRig;
 
 public class WeaponTests : GameTest
 {

@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -8,17 +7,8 @@ public class WorldMapTests : GameTest
 {
 	const string First = "W01_Waypoint_01", Second = "W01_Waypoint_02";
 
-	public WorldMapTests()
-	{
-		MagiWorldManager.SetDatas(string.Empty);
-		MagiWorldManager.SetCubeToRegister(null);
-		typeof(MagiWorldManager).GetField("datas", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-		MagiCollectibles.All.Clear();
-	}
-
 	static MagiWorldMapCharacter Hero { get { return MagiWorldMapCharacter.single; } }
 	static MagiSave.WorldMapData Save { get { return MagiSave.Single.GameData.WorldMapData; } }
-	static string Active { get { return SceneManager.GetActiveScene().name; } }
 	static T Wp<T>(string name) where T : MagiWaypointScript { return GameObject.Find(name).GetComponent<T>(); }
 	static MagiWaypointScript Wp(string name) { return Wp<MagiWaypointScript>(name); }
 	static string Material(string name) { return GameObject.Find(name).GetComponent<Renderer>().sharedMaterial.name; }
@@ -37,17 +27,9 @@ public class WorldMapTests : GameTest
 		Assert.Equal(WorldMapScene.Name, Active);
 	}
 
-	static void Press(KeyCode key, int frames = 2)
-	{
-		Host.HoldKey(key);
-		Frames(1);
-		Host.HoldKey(key, false);
-		Frames(frames);
-	}
-
 	static void FinishLevel(string level)
 	{
-		Press(KeyCode.Return, 40);
+		LevelRig.Key(KeyCode.Return, 40);
 		Assert.Equal(level, Active);
 		UnityEngine.Object.FindObjectOfType<MagiEndLevel>().FinishLevel();
 		Frames(120);
@@ -71,10 +53,10 @@ public class WorldMapTests : GameTest
 		Assert.Same(Wp(Second), Hero.CurrentWaypoint);
 		Assert.Equal(WorldMapScene.SecondLevel, Save.CurrentWaypoint);
 
-		Press(KeyCode.RightArrow, 60);
+		LevelRig.Key(KeyCode.RightArrow, 60);
 		Assert.Same(Wp(Second), Hero.CurrentWaypoint);
 
-		Press(KeyCode.Return, 40);
+		LevelRig.Key(KeyCode.Return, 40);
 		Assert.Equal(WorldMapScene.SecondLevel, Active);
 		Assert.Equal(MagiLevelState.Level, MagiManageLevels.Single.State);
 		Assert.False(SceneManager.GetSceneByName(WorldMapScene.Name).isLoaded);
@@ -86,7 +68,7 @@ public class WorldMapTests : GameTest
 		StartMap();
 		Assert.Equal(LevelScene.Name, Save.CurrentWaypoint);
 		Assert.True(Wp(Second).IsLocked);
-		Press(KeyCode.RightArrow, 60);
+		LevelRig.Key(KeyCode.RightArrow, 60);
 		Assert.Same(Wp(First), Hero.CurrentWaypoint);
 
 		FinishLevel(LevelScene.Name);
@@ -145,7 +127,7 @@ public class WorldMapTests : GameTest
 		Assert.Same(door, Hero.CurrentWaypoint);
 		Assert.True(Hero.m_MenuAffInfoBlock.activeSelf);
 		Assert.False(Hero.m_LoadingLevelUI.activeSelf);
-		Press(KeyCode.Return, 40);
+		LevelRig.Key(KeyCode.Return, 40);
 		Assert.Equal(WorldMapScene.Name, Active);
 
 		MagiSave.Single.AddCollectibles(new MagiCollectibles.CollectiblesData(MagiCollectibles.MagiCollectiblesType.Cube, WorldMapScene.SecondLevel, "Cube1"));
