@@ -210,15 +210,6 @@ namespace UnityEngine
 			}
 			return default(T);
 		}
-		public T[] GetComponentsInParent<T>(bool includeInactive = false)
-		{
-			var list = new List<T>();
-			for (Transform t = m_Transform; t != null; t = t.m_Parent)
-				if (includeInactive || t.m_GameObject.activeInHierarchy) list.AddRange(t.m_GameObject.GetComponents<T>());
-			return list.ToArray();
-		}
-
-		public void SendMessage(string method, object arg = null) { Messages.Send(this, method, arg); }
 
 		public static GameObject Find(string name)
 		{
@@ -239,10 +230,6 @@ namespace UnityEngine
 		{
 			return s_All.ToArray().FirstOrDefault(g => g.IsLive && g.m_Tag == tag);
 		}
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			return s_All.ToArray().Where(g => g.IsLive && g.m_Tag == tag).ToArray();
-		}
 	}
 
 	public class Component : Object
@@ -254,15 +241,12 @@ namespace UnityEngine
 		public string tag { get { return m_GameObject.tag; } set { m_GameObject.tag = value; } }
 		public bool CompareTag(string t) { return m_GameObject.CompareTag(t); }
 		public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
 		public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
 		public T GetComponentInChildren<T>() { return m_GameObject.GetComponentInChildren<T>(false); }
 		public T GetComponentInChildren<T>(bool includeInactive) { return m_GameObject.GetComponentInChildren<T>(includeInactive); }
 		public T[] GetComponentsInChildren<T>() { return m_GameObject.GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return m_GameObject.GetComponentsInChildren<T>(includeInactive); }
 		public T GetComponentInParent<T>() { return m_GameObject.GetComponentInParent<T>(); }
-		public T[] GetComponentsInParent<T>(bool includeInactive = false) { return m_GameObject.GetComponentsInParent<T>(includeInactive); }
-		public void SendMessage(string method, object arg = null) { Messages.Send(m_GameObject, method, arg); }
 	}
 
 	public class Behaviour : Component
@@ -303,6 +287,5 @@ namespace UnityEngine
 		{
 			foreach (var co in PlayerLoop.s_Coroutines) if (co.m_Owner == this) co.m_Done = true;
 		}
-		public static void print(object message) { Debug.Log(message); }
 	}
 }

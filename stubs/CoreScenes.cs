@@ -22,7 +22,6 @@ namespace UnityEngine.SceneManagement
 		public string name { get { return m_Data?.name; } }
 		public int buildIndex { get { return m_Data != null ? m_Data.buildIndex : -1; } }
 		public bool isLoaded { get { return m_Data != null && m_Data.isLoaded; } }
-		public bool IsValid() { return m_Data != null; }
 		public GameObject[] GetRootGameObjects()
 		{
 			SceneData d = m_Data;
