@@ -74,9 +74,7 @@ namespace UnityEngine
     public static class QualitySettings
     {
         static int s_Level = 2;
-        public static string[] names => new[] { "Low", "Medium", "High" };
         public static int GetQualityLevel() => s_Level;
-        public static void SetQualityLevel(int index, bool applyExpensiveChanges = true) => s_Level = Math.Clamp(index, 0, 2);
         public static int vSyncCount { get; set; } = 1;
     }
 

@@ -9,9 +9,6 @@ namespace UnityEngine
 		{
 			public Vector3 position;
 			public Vector3 velocity;
-			public Color startColor;
-			public float startSize;
-			public float startLifetime;
 			public float remainingLifetime;
 		}
 
@@ -37,12 +34,10 @@ namespace UnityEngine
 			public MinMaxGradient startColor { get { return m_System.m_StartColor; } set { m_System.m_StartColor = value.color; } }
 			public MinMaxCurve startLifetime { get { return m_System.m_StartLifetime; } set { m_System.m_StartLifetime = value.constant; } }
 			public MinMaxCurve startSpeed { get { return m_System.m_StartSpeed; } set { m_System.m_StartSpeed = value.constant; } }
-			public MinMaxCurve startSize { get { return m_System.m_StartSize; } set { m_System.m_StartSize = value.constant; } }
-			public int maxParticles { get { return m_System.m_MaxParticles; } set { m_System.m_MaxParticles = value; } }
 		}
 
 		[SerializeField] Color m_StartColor = Color.white;
-		[SerializeField] float m_StartLifetime = 5f, m_StartSpeed = 5f, m_StartSize = 1f;
+		[SerializeField] float m_StartLifetime = 5f, m_StartSpeed = 5f;
 		[SerializeField] int m_MaxParticles = 1000;
 		// Particles emitted per second while playing.
 		public float emissionRate = 10f;
@@ -53,7 +48,6 @@ namespace UnityEngine
 
 		public MainModule main { get { return new MainModule(this); } }
 		public bool isPlaying { get { return m_Playing; } }
-		public int particleCount { get { return m_Particles.Count; } }
 
 		List<ParticleSystem> Systems(bool withChildren)
 		{
@@ -127,9 +121,6 @@ namespace UnityEngine
 				{
 					position = transform.position,
 					velocity = new Vector3(Mathf.Cos(angle), Mathf.Sin(angle), 0f) * m_StartSpeed,
-					startColor = m_StartColor,
-					startSize = m_StartSize,
-					startLifetime = m_StartLifetime,
 					remainingLifetime = m_StartLifetime,
 				});
 			}

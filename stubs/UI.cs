@@ -22,9 +22,7 @@ namespace UnityEngine.UI
 	[RequireComponent(typeof(RectTransform))]
 	public abstract class Graphic : UIBehaviour
 	{
-		public Color color = Color.white;
 		public bool raycastTarget = true;
-		public RectTransform rectTransform { get { return transform as RectTransform; } }
 	}
 
 	public class Image : Graphic
