@@ -68,20 +68,28 @@ namespace UnityEngine
 		}
 		internal string Path() { return m_Parent == null ? name : m_Parent.Path() + "/" + name; }
 
-		public Vector3 localPosition { get { return m_LocalPosition; } set { m_LocalPosition = value; } }
-		public Quaternion localRotation { get { return m_LocalRotation; } set { m_LocalRotation = value; } }
-		public Vector3 localScale { get { return m_LocalScale; } set { m_LocalScale = value; } }
-		public Vector3 localEulerAngles { get { return m_LocalRotation.eulerAngles; } set { m_LocalRotation = Quaternion.Euler(value); } }
+		public Vector3 localPosition { get { return m_LocalPosition; } set { m_LocalPosition = value; Moved(); } }
+		public Quaternion localRotation { get { return m_LocalRotation; } set { m_LocalRotation = value; Moved(); } }
+		public Vector3 localScale { get { return m_LocalScale; } set { m_LocalScale = value; Moved(); } }
+		public Vector3 localEulerAngles { get { return m_LocalRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
+
+		// Moving a body or one of its colliders wakes the body, as in the engine (a sleeping body gets no Stay messages).
+		void Moved()
+		{
+			Collider2D c = m_GameObject.GetComponent<Collider2D>();
+			Rigidbody2D body = c != null ? c.attachedRigidbody : m_GameObject.GetComponent<Rigidbody2D>();
+			if (body != null) body.m_RestTime = 0f;
+		}
 
 		public Vector3 position
 		{
 			get { return m_Parent == null ? m_LocalPosition : m_Parent.localToWorldMatrix.MultiplyPoint3x4(m_LocalPosition); }
-			set { m_LocalPosition = m_Parent == null ? value : m_Parent.worldToLocalMatrix.MultiplyPoint3x4(value); }
+			set { localPosition = m_Parent == null ? value : m_Parent.InverseTransformPoint(value); }
 		}
 		public Quaternion rotation
 		{
 			get { return m_Parent == null ? m_LocalRotation : m_Parent.rotation * m_LocalRotation; }
-			set { m_LocalRotation = m_Parent == null ? value : Quaternion.Inverse(m_Parent.rotation) * value; }
+			set { localRotation = m_Parent == null ? value : Quaternion.Inverse(m_Parent.rotation) * value; }
 		}
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 		public Vector3 lossyScale
@@ -100,18 +108,25 @@ namespace UnityEngine
 				return m_Parent == null ? local : m_Parent.localToWorldMatrix * local;
 			}
 		}
-		public Matrix4x4 worldToLocalMatrix { get { return localToWorldMatrix.inverse; } }
 
 		public Vector3 TransformPoint(Vector3 p) { return localToWorldMatrix.MultiplyPoint3x4(p); }
-		public Vector3 InverseTransformPoint(Vector3 p) { return worldToLocalMatrix.MultiplyPoint3x4(p); }
+		public Vector3 InverseTransformPoint(Vector3 p) { return InverseLocal((m_Parent == null ? p : m_Parent.InverseTransformPoint(p)) - m_LocalPosition); }
 		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-		public Vector3 InverseTransformVector(Vector3 v) { return worldToLocalMatrix.MultiplyVector(v); }
+		public Vector3 InverseTransformVector(Vector3 v) { return InverseLocal(m_Parent == null ? v : m_Parent.InverseTransformVector(v)); }
+
+		// Undoes the local rotation and scale level by level, as the engine does: a zero scale axis gives 0 on that axis alone.
+		Vector3 InverseLocal(Vector3 v)
+		{
+			v = Quaternion.Inverse(m_LocalRotation) * v;
+			return new Vector3(Undo(v.x, m_LocalScale.x), Undo(v.y, m_LocalScale.y), Undo(v.z, m_LocalScale.z));
+		}
+		static float Undo(float a, float scale) { return scale == 0 ? 0 : a / scale; }
 
 		public void Rotate(Vector3 eulers) { Rotate(eulers, Space.Self); }
 		public void Rotate(Vector3 eulers, Space relativeTo)
 		{
 			Quaternion q = Quaternion.Euler(eulers);
-			if (relativeTo == Space.Self) m_LocalRotation = m_LocalRotation * q;
+			if (relativeTo == Space.Self) localRotation = m_LocalRotation * q;
 			else rotation = q * rotation;
 		}
 		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z), Space.Self); }

@@ -400,18 +400,19 @@ namespace UnityEngine
 
 			Rigidbody2D[] bodies = Object.FindObjectsOfType<Rigidbody2D>();
 			var starts = new Vector3[bodies.Length];
+			// The rest times before the step: the step's own moves do not wake a body.
+			var rests = new float[bodies.Length];
 			for (int i = 0; i < bodies.Length; i++)
 			{
 				Rigidbody2D b = bodies[i];
 				starts[i] = b.transform.position;
+				rests[i] = b.m_RestTime;
 				float fx = b.m_ForceX, fy = b.m_ForceY;
 				b.m_ForceX = b.m_ForceY = 0f;
 				if (!b.simulated || b.isKinematic) continue;
 				Vector2 v = b.velocity;
 				v = new Vector2(v.x + fx * dt, v.y + (Gravity * b.gravityScale + fy) * dt);
-				float rest = b.m_RestTime;
 				b.velocity = v;
-				b.m_RestTime = rest;
 				Vector3 p = starts[i];
 				b.transform.position = new Vector3(p.x + v.x * dt, p.y + v.y * dt, p.z);
 			}
@@ -428,7 +429,7 @@ namespace UnityEngine
 				Rigidbody2D b = bodies[i];
 				if (b == null) continue;
 				bool still = b.velocity.sqrMagnitude < 1e-4f && (b.transform.position - starts[i]).sqrMagnitude < 1e-6f;
-				b.m_RestTime = still ? b.m_RestTime + dt : 0f;
+				b.m_RestTime = still ? rests[i] + dt : 0f;
 			}
 
 			SendMessages(FindPairs(all));

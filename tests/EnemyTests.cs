@@ -93,6 +93,19 @@ static class EnemyRig
 		return gun;
 	}
 
+	/// <summary>A shooter's gun, every second, only at a hero seen ahead (up to 7 units, from 1 below to 3 above).</summary>
+	public static MagiWeapon SightedGun(MagiEnemy owner, MagiBullet model)
+	{
+		MagiWeapon gun = Gun(owner, model, 1f);
+		gun.transform.localPosition = new Vector3(0.6f, 0.75f);
+		gun.AutoFire = false;
+		gun.FireOnlyIfDetected = true;
+		gun.DetectRadius = 7;
+		gun.DetectHeightMin = -1;
+		gun.DetectHeightMax = 3;
+		return gun;
+	}
+
 	public static List<MagiBullet> Live()
 	{
 		var live = new List<MagiBullet>();
@@ -158,13 +171,7 @@ public class EnemyTests : GameTest
 			enemy.m_walk = EnemyRig.Walk(enemy, 0.5f, 1.5f);
 			MagiBullet shot = EnemyRig.Bullet("EnemyShot", true);
 			shot.Damage = 0.5f;
-			gun = EnemyRig.Gun(enemy, shot, 1f);
-			gun.transform.localPosition = new Vector3(0.6f, 0.75f);
-			gun.AutoFire = false;
-			gun.FireOnlyIfDetected = true;
-			gun.DetectRadius = 7;
-			gun.DetectHeightMin = -1;
-			gun.DetectHeightMax = 3;
+			gun = EnemyRig.SightedGun(enemy, shot);
 		});
 		Frames(2);
 		Assert.True(gun.targetInRange);
@@ -264,6 +271,79 @@ public class EnemyTests : GameTest
 		Assert.InRange(enemy.transform.position.y, 0.99f, 1.01f);
 		Assert.True(enemy.transform.position.x > 2f);
 		Assert.False(anim.GetBool("isAiring"));
+	}
+
+	// Turned by MagiUtils.FlipHorizontal (a Vector2 scale, so z 0), an enemy still sees in local space.
+	[Fact]
+	public void TurnedJumperLandsAndTurnsAtTheNextWall()
+	{
+		MagiEnemy enemy = null;
+		LoadScene("lvl", () =>
+		{
+			LevelRig.Box("Ground", new Vector2(0, 0), new Vector2(40, 1));
+			LevelRig.Box("WallRight", new Vector2(2.5f, 2), new Vector2(1, 3));
+			LevelRig.Box("WallLeft", new Vector2(-2.5f, 2), new Vector2(1, 3));
+			enemy = EnemyRig.Enemy<MagiEnemy>("TypeA_Small", new Vector2(0, 1));
+			EnemyRig.Jump(enemy, 0.2f, new Vector2(3, 6));
+		});
+		Animator anim = enemy.GetComponent<Animator>();
+		int turned = -1, landed = -1, turnedBack = -1;
+		for (int i = 0; i < 220 && turnedBack < 0; i++)
+		{
+			float face = Face(enemy);
+			Frames(1);
+			if (Face(enemy) != face) { if (turned < 0) turned = i; else turnedBack = i; }
+			else if (turned >= 0 && landed < 0 && !anim.GetBool("isAiring")) landed = i;
+		}
+		Assert.Equal(0f, enemy.transform.localScale.z);
+		// Landed on its own ground contact, not through the 3 s fallback, then turned at the other wall.
+		Assert.InRange(landed - turned, 1, 50);
+		Assert.True(turnedBack > landed, "turned back at " + turnedBack);
+		Assert.Equal(1f, Face(enemy));
+	}
+
+	[Fact]
+	public void TurnedRusherChargesTheHeroBehindIt()
+	{
+		MagiEnemyB enemy = null;
+		LevelRig.Build(() =>
+		{
+			LevelRig.Box("Wall", new Vector2(5.5f, 1.5f), new Vector2(1, 3));
+			enemy = EnemyRig.Enemy<MagiEnemyB>("TypeB", new Vector2(4, 0.5f));
+			enemy.m_rushDelay = 0.1f;
+			enemy.m_rushDetectHeightMax = 4;
+			EnemyRig.Walk(enemy, 1f);
+			EnemyRig.Rush(enemy);
+		});
+		MagiMoveRush rush = enemy.GetComponent<MagiMoveRush>();
+		Frames(40);
+		Assert.False(rush.m_moveActive);
+		Frames(40);
+		Assert.Equal(-1f, Face(enemy));
+		Assert.True(rush.m_moveActive);
+		Assert.Equal(-6f, enemy.GetComponent<Rigidbody2D>().velocity.x, 3);
+	}
+
+	[Fact]
+	public void TurnedShooterFiresAtTheHeroBehindIt()
+	{
+		MagiEnemyShooter enemy = null;
+		MagiWeapon gun = null;
+		LevelRig.Build(() =>
+		{
+			LevelRig.Box("Wall", new Vector2(7.5f, 1.5f), new Vector2(1, 3));
+			enemy = EnemyRig.Enemy<MagiEnemyShooter>("TypeC", new Vector2(6, 1.5f), false, 3);
+			enemy.m_walk = EnemyRig.Walk(enemy, 1f, 1.5f);
+			gun = EnemyRig.SightedGun(enemy, EnemyRig.Bullet("EnemyShot", true));
+		});
+		Frames(2);
+		Assert.False(gun.targetInRange);
+		Frames(60);
+		Assert.Equal(-1f, Face(enemy));
+		Assert.True(gun.targetInRange);
+		Frames(10);
+		MagiBullet shot = Assert.Single(EnemyRig.Live());
+		Assert.True(shot.GetComponent<Rigidbody2D>().velocity.x < 0);
 	}
 
 	[Fact]

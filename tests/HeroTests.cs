@@ -176,6 +176,20 @@ public class HeroTests : GameTest
 	}
 
 	[Fact]
+	public void Teleport_RefusesAnOutputSweptIntoAWall()
+	{
+		Level(() => LevelScene.Ground("Wall", new Vector2(8, 4), new Vector2(2, 4)));
+		LevelRig.Zone(MagiPower.Teleport, Spawn);
+		Frames(30);
+		LevelRig.Key(KeyCode.Space);
+		Frames(47);
+		Assert.InRange(hero.TeleportHandle.transform.position.x, 7.9f, 8f);
+		LevelRig.Key(KeyCode.Space);
+		Assert.Empty(MagiTeleportGate.All);
+		Assert.Equal(Spawn.x, hero.transform.position.x, 1);
+	}
+
+	[Fact]
 	public void InstantStop_FreezesHeroInTheAirWhileHeld()
 	{
 		Level();
