@@ -31,7 +31,8 @@ public static class LevelScene
 	static int Layer(string name) { return LayerMask.NameToLayer(name); }
 	static int GroundLayer { get { return Layer("Ground"); } }
 
-	public static void Register() { Host.RegisterScene(Name, Build); }
+	/// <summary>Also stands for the second waypoint's level, so that the world map can be played on.</summary>
+	public static void Register() { Host.RegisterScene(Name, Build); Host.RegisterScene(WorldMapScene.SecondLevel, Build); }
 
 	/// <summary>
 	/// Creation order is Awake order: the camera (MagiCamera makes itself the main camera on enable) and the
@@ -146,7 +147,6 @@ public static class LevelScene
 		hero.FxCharacterDead.SetActive(false);
 
 		hero.IsInvincible = false;
-		hero.layerDemat = Layer(MagiUtils.LayerPlayerDemat);
 		hero.Set("m_MaxSpeed", 8f).Set("m_AirControl", true).Set("m_WhatIsGround", (LayerMask)(1 << GroundLayer))
 			.Set("m_DashForce", 25f).Set("m_DashDuration", 0.4f).Set("m_JetForce", 12f).Set("m_JetDuration", 0.6f);
 		hero.shakeCameraParamDash = 1;
@@ -207,9 +207,10 @@ public static class LevelScene
 		barrier.Length = 4f;
 		barrier.StateSprites = new SpriteRenderer[0];
 		barrier.audioHit = Placeholders.Clip("BarrierHit");
+		// Kill activates it and enables its scripts: this one plays the break sound.
 		var sound = Wiring.Child(go.transform, "Sound_Destroy");
-		sound.AddComponent<AudioSource>().clip = Placeholders.Clip("BarrierDestroy");
 		sound.SetActive(false);
+		sound.AddComponent<DradaRix.OnEnableAudioEffects>().clips = new[] { Placeholders.Clip("BarrierDestroy") };
 		return go;
 	}
 

@@ -179,6 +179,7 @@ public class MagiPillars : MagiMono
 
         transform.position = Vector3.Lerp(start, end, startAt);
 		currentAt = startAt;
+		currentTime = startAt * time;
     }
 
 	private void Update()

@@ -140,6 +140,11 @@ public class HeroTests : GameTest
 		Assert.Equal(0f, back.transform.position.y, 2);
 		Assert.Equal(-1f, back.transform.localScale.x);
 		Assert.Equal(2.1f, hero.transform.position.x, 2);
+
+		ahead.Damage(3f);
+		AudioSource broken = GameObject.Find("Sound_Destroy").GetComponent<AudioSource>();
+		Assert.True(broken.isPlaying);
+		Assert.Equal("BarrierDestroy", broken.clip.name);
 	}
 
 	[Fact]
@@ -213,16 +218,20 @@ public class HeroTests : GameTest
 	}
 
 	[Fact]
-	public void Demat_HidesAndShieldsHeroWhileHeld()
+	public void Demat_HidesShieldsAndDropsHeroThroughTheDematLayerWhileHeld()
 	{
-		Level();
-		LevelRig.Zone(MagiPower.Demat, Spawn);
-		Frames(2);
+		Vector3 on = new Vector3(0, 10.25f, 0);
+		Level(() => LevelRig.Box("DematFloor", new Vector2(0, 6.5f), new Vector2(6, 1), MagiUtils.LayerDemat));
+		LevelRig.Zone(MagiPower.Demat, on);
+		hero.transform.position = on;
+		Frames(10);
+		Assert.Equal(on.y, hero.transform.position.y, 1);
 		Host.HoldKey(KeyCode.Space);
 		Host.HoldKey(KeyCode.RightArrow);
 		Frames(5);
 		Assert.True(hero.CurrentDemat);
-		Assert.Equal(LayerMask.NameToLayer("PlayerDemat"), hero.gameObject.layer);
+		Assert.Equal(LayerMask.NameToLayer("Player"), hero.gameObject.layer);
+		Assert.True(hero.transform.position.y < on.y - 0.1f);
 		Assert.False(Look.activeSelf);
 		Assert.Equal(0f, Body.velocity.x, 3);
 		hero.InflicDamage(5f);

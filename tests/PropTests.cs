@@ -19,7 +19,7 @@ public class PropTests : GameTest
 				.Set("top", top).Set("tile", Placeholders.Sprite("tile")).Set("iterations", 2)
 				.Set("offsetTop", 1f).Set("offsetTiles", 1f)
 				.Set("spikesPrefabBottom", spikes).Set("onBottom", true).Set("offsetSpikeBottom", 1f)
-				.Set("start", new Vector3(0, 0, 0)).Set("end", new Vector3(0, 4, 0)).Set("time", 1f);
+				.Set("start", new Vector3(0, 0, 0)).Set("end", new Vector3(0, 4, 0)).Set("time", 1f).Set("startAt", 0.5f);
 		});
 		BoxCollider2D coll = pillar.GetComponent<BoxCollider2D>();
 		Assert.Equal(new Vector2(1, 3), coll.size);
@@ -27,11 +27,19 @@ public class PropTests : GameTest
 		Assert.Equal(-2f, pillar.transform.Find("Tile_1").localPosition.y, 4);
 		Assert.Equal(-3f, pillar.transform.Find("Spikes_Bottom").localPosition.y, 4);
 
-		foreach (float y in new[] { 2f, 4f, 2f, 0f, 2f })
+		// From startAt, half way, up to the end, down to the start and up again.
+		foreach (float y in new[] { 2f, 4f, 2f, 0f, 2f, 4f })
 		{
-			Frames(26);
 			Near(y, pillar.transform.position.y);
+			Frames(26);
 		}
+		// A retry on its way down puts it back half way, going up.
+		Frames(5);
+		MagiMono.LevelReset();
+		Frames(1);
+		Near(2f, pillar.transform.position.y);
+		Frames(25);
+		Near(4f, pillar.transform.position.y);
 	}
 
 	[Fact]
