@@ -185,7 +185,7 @@ public class HeroTests : GameTest
 	{
 		Level(() => LevelScene.Ground("Wall", new Vector2(8, 4), new Vector2(2, 4)));
 		LevelRig.Zone(MagiPower.Teleport, Spawn);
-		Frames(30);
+		Frames(30); // the hero stands still long enough for his body to sleep
 		LevelRig.Key(KeyCode.Space);
 		Frames(47);
 		Assert.InRange(hero.TeleportHandle.transform.position.x, 7.9f, 8f);
