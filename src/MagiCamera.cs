@@ -90,7 +90,7 @@ public class MagiCamera : MonoBehaviour {
 				lTargetAttractor = lCurrentZone.m_target.transform.position;
 			}
 
-			float lDist = target.position.x - lTargetAttractor.x;
+			float lDist = m_LastTargetPosition.x - lTargetAttractor.x;
 			// Beyond the threshold the look-ahead jumps to the full factor in the hero's
 			// direction, otherwise it decays. With factor 3 and the hero 0.5 to the right, the
 			// offset is +3 on x.

@@ -282,6 +282,10 @@ public class MagiManageLevels : MonoBehaviour
 		{
 			TransitionCamera.Intro(inTransition, IntroEnded);
 		}
+		else
+		{
+			IntroEnded();
+		}
 		
 		yield return new WaitUntil(delegate { return ended; });
 		
@@ -316,7 +320,8 @@ public class MagiManageLevels : MonoBehaviour
 		{
 			if (Camera.main == null)
 			{
-				mainCamera.gameObject.SetActive(true);
+				if (mainCamera)
+					mainCamera.gameObject.SetActive(true);
 			}
 			else
 			{

@@ -83,7 +83,8 @@ public class MagiManageMusic : MonoBehaviour {
     {
         // The setter assigns only when empty, so a second instance sees another value and destroys
         // this component.
-        if ((Single = this) != this)
+        Single = this;
+        if (m_Single != this)
         {
             Destroy(this);
             return;
@@ -241,6 +242,8 @@ public class MagiManageMusic : MonoBehaviour {
 	}
 	void SetVolumeGroup(FadeSound[] arr)
 	{
+		if (arr == null)
+			return;
 		foreach (FadeSound sound in arr)
 			sound.ChangeMaxVolume(m_MusicVolume);
 	}

@@ -322,9 +322,9 @@ public class MagiSave : MonoBehaviour
         opt.ResolutionWidth         = Screen.currentResolution.width;
         opt.QualityLevel            = QualitySettings.GetQualityLevel();
         opt.isFullScreen            = Screen.fullScreen;
-        opt.sensibilityPad          = a_saveData.GraphicData.sensibilityPad;
+        opt.sensibilityPad          = OptionsData.GraphicData.sensibilityPad;
 
-        a_saveData.GraphicData = OptionsData.GraphicData;
+        a_saveData.GraphicData = opt;
 
     }
 

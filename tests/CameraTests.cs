@@ -245,6 +245,18 @@ public class CameraTests : GameTest
 	}
 
 	[Fact]
+	public void Camera_WithoutTargetGoesOnToLastPosition()
+	{
+		FollowScene(out Transform target, out Camera main);
+		target.position = new Vector3(4, 2, 0);
+		Frames(1);
+		main.GetComponent<MagiCamera>().target = null;
+		Frames(80);
+		Assert.Equal(4f, main.transform.position.x, 2);
+		Assert.Equal(2f, main.transform.position.y, 2);
+	}
+
+	[Fact]
 	public void CameraZones_AttractAndZoomWhileHeroInside()
 	{
 		Transform focus = null;

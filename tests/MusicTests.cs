@@ -85,5 +85,21 @@ public class MusicTests : GameTest
 		Assert.Equal(0.05f, b.GetComponent<AudioSource>().volume);
 		b.gameObject.SetActive(true);
 		Assert.Equal(0.6f, b.GetComponent<AudioSource>().volume);
+
+		music.m_MainMenuMusic = null;
+		music.ChangeVolume(0.25f, 0.5f);
+		Assert.Equal(0.2f, map.volume, 4);
+		Assert.Equal(0.5f, a.GetComponent<AudioSource>().volume);
+	}
+
+	[Fact]
+	public void SecondManagerRemovesItself()
+	{
+		Root(MagiLevelState.WorldMap);
+		Frames(2);
+		var second = new GameObject("Music2").AddComponent<MagiManageMusic>();
+		Frames(1);
+		Assert.True(second == null);
+		Assert.Equal("Managers", MagiManageMusic.Single.name);
 	}
 }

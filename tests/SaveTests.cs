@@ -81,6 +81,7 @@ public class SaveTests : GameTest
 		Assert.Equal(1f, MagiManageMusic.Single.MusicVolume);
 		MagiManageMusic.Single.ChangeVolume(0.5f, 0.25f);
 		Save.Achievement.AchievementDone.Add("FIRST_DEATH");
+		Screen.SetResolution(1600, 900, false);
 		Host.Quit();
 		Assert.True(File.Exists(Path.Combine(DataPath, "Config.mbs")));
 
@@ -92,8 +93,9 @@ public class SaveTests : GameTest
 		MagiManageMusic.Single.m_musicMixer.GetFloat("Volume", out float db);
 		Assert.Equal(20 * Mathf.Log(0.5f), db, 3);
 		Assert.Equal(new[] { "FIRST_DEATH" }, Save.Achievement.AchievementDone);
-		Assert.Equal(1280, Save.OptionsData.GraphicData.ResolutionWidth);
-		Assert.Equal(1280, Screen.currentResolution.width);
+		Assert.Equal(1600, Save.OptionsData.GraphicData.ResolutionWidth);
+		Assert.Equal(1600, Screen.currentResolution.width);
+		Assert.False(Screen.fullScreen);
 		Screen.SetResolution(1920, 1080, true);
 	}
 

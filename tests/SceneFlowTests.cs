@@ -87,6 +87,25 @@ public class SceneFlowTests : GameTest
 	}
 
 	[Fact]
+	public void LoadsWithoutTransitionCameraOrMainCamera()
+	{
+		Host.RegisterScene("map", () => { });
+		Host.RegisterScene("menu", () => { });
+		LoadScene("root", () =>
+		{
+			MagiManageLevels levels = RootScene.Levels(MagiLevelState.WorldMap);
+			levels.m_WorldMapName = "map";
+			levels.m_MainMenu = "menu";
+		});
+		Frames(3);
+		Assert.Equal("map", Active);
+		MagiManageLevels.Single.LoadScene(MagiLevelState.MainMenu, TransitionCamera.ETransition.dead);
+		Frames(3);
+		Assert.Equal("menu", Active);
+		Assert.Equal("menu", MagiManageLevels.Single.CurrentLevel.name);
+	}
+
+	[Fact]
 	public void TransitionCallback_CalledOnceWhenCovered()
 	{
 		Root(MagiLevelState.MainMenu, "menu");
