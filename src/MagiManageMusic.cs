@@ -67,14 +67,14 @@ public class MagiManageMusic : MonoBehaviour {
 	public float SFXVolume { get { return m_SFXVolume; } set { m_SFXVolume = value; m_sfxMixer.SetFloat("Volume", PercentToDecibel(value)); } }
 
     /// <summary>
-    /// Converts a linear ratio to decibels using the natural log. An input of 1 gives 0, and 0.5
-    /// gives about -13.9. Anything below 0.1 is floored at -80.
+    /// Converts a linear ratio to decibels using the base-10 log. An input of 1 gives 0, and 0.5
+    /// gives about -6. Anything below 0.1 is floored at -80.
     /// </summary>
     float PercentToDecibel(float linear)
     {
         if (linear < 0.1f)
             return -80;
-        return 20 * Mathf.Log(linear);
+        return 20 * Mathf.Log10(linear);
     }
 
     #region Base Function
@@ -291,6 +291,11 @@ public class MagiManageMusic : MonoBehaviour {
 		SetVolumeGroup(GetGroup(m_MainMenuMusic));
 		SetVolumeGroup(GetGroup(m_WorldMapMusic));
 		foreach (GameObject mus in m_WorldsMusic)
+			SetVolumeGroup(GetGroup(mus));
+		SetVolumeGroup(GetGroup(m_Intro));
+		foreach (GameObject mus in m_Cinematics)
+			SetVolumeGroup(GetGroup(mus));
+		foreach (GameObject mus in m_AutoScrolls)
 			SetVolumeGroup(GetGroup(mus));
 
 		SetVolumeSFX();

@@ -74,7 +74,7 @@ public class MusicTests : GameTest
 		music.ChangeVolume(0.5f, 0.05f);
 		music.m_musicMixer.GetFloat("Volume", out float musicDb);
 		music.m_sfxMixer.GetFloat("Volume", out float sfxDb);
-		Assert.Equal(20 * Mathf.Log(0.5f), musicDb, 3);
+		Assert.Equal(20 * Mathf.Log10(0.5f), musicDb, 3);
 		Assert.Equal(-80f, sfxDb);
 		Assert.Equal(0.4f, map.volume, 4);
 		Assert.Equal(0.05f, a.GetComponent<AudioSource>().volume);

@@ -91,7 +91,7 @@ public class SaveTests : GameTest
 		Assert.Equal(0.5f, MagiManageMusic.Single.MusicVolume);
 		Assert.Equal(0.25f, MagiManageMusic.Single.SFXVolume);
 		MagiManageMusic.Single.m_musicMixer.GetFloat("Volume", out float db);
-		Assert.Equal(20 * Mathf.Log(0.5f), db, 3);
+		Assert.Equal(20 * Mathf.Log10(0.5f), db, 3);
 		Assert.Equal(new[] { "FIRST_DEATH" }, Save.Achievement.AchievementDone);
 		Assert.Equal(1600, Save.OptionsData.GraphicData.ResolutionWidth);
 		Assert.Equal(1600, Screen.currentResolution.width);
