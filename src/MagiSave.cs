@@ -214,11 +214,13 @@ public class MagiSave : MonoBehaviour
     }
 
     /// <summary>
-    /// This only clears the flag; the running loop ends on its next frame.
+    /// Clears the flag and ends the running loop at once, so a StartTimerPlay in the same frame
+    /// does not leave two loops running.
     /// </summary>
     public void StopTimerPlay()
     {
         timer = false;
+        StopAllCoroutines();
     }
 
     IEnumerator TimerPlay()
@@ -257,7 +259,7 @@ public class MagiSave : MonoBehaviour
         SaveStatisticsData(slotSaveData);
         
 
-        MagiUtils.WriteObjectToFile(m_SavePath, GameData);
+        MagiUtils.WriteObjectToFile(m_SavePath, slotSaveData);
     }
 
     public void SaveWorldMapData(SlotData a_saveData)
@@ -273,7 +275,7 @@ public class MagiSave : MonoBehaviour
 
     public void SaveStatisticsData(SlotData a_saveData)
     {
-
+        a_saveData.TimePlayed = GameData.TimePlayed;
     }
     #endregion
 
@@ -287,7 +289,7 @@ public class MagiSave : MonoBehaviour
         {
             m_SaveSlotNbr = a_slotNbr;
             m_SavePath = save_path;
-            m_GameData = (SlotData)MagiUtils.ReadObjectFromFile(m_SavePath);
+            m_GameData = (SlotData)MagiUtils.ReadObjectFromFile(m_SavePath) ?? new SlotData();
         }
     }
     #endregion
