@@ -372,9 +372,8 @@ public class MagiUtils : MonoBehaviour
 
     public static string GetScreenshotsDirectory()
     {
-        // Relies on GetAppDirectory ending with a separator, which GetFullPath keeps from the
-        // trailing "/".
-        return GetAppDirectory() + "Screenshot";
+        // Path.Combine adds a separator where GetAppDirectory has none (dataPath on other platforms).
+        return Path.Combine(GetAppDirectory(), "Screenshot");
     }
 
     public static void TakeScreenshot()
@@ -453,7 +452,7 @@ public class MagiUtils : MonoBehaviour
     public static void WriteObjectToFile(string a_path, System.Object a_obj)
     {
         // FileMode.Create truncates any existing save at this path.
-        FileStream stream = File.Open(a_path, FileMode.Create);
+        using FileStream stream = File.Open(a_path, FileMode.Create);
         BinaryFormatter formatter = new BinaryFormatter();
         formatter.Serialize(stream, a_obj);
         stream.Close();
@@ -461,7 +460,7 @@ public class MagiUtils : MonoBehaviour
 
     public static System.Object ReadObjectFromFile(string a_path)
     {
-        FileStream stream = File.Open(a_path, FileMode.Open);
+        using FileStream stream = File.Open(a_path, FileMode.Open);
         BinaryFormatter formatter = new BinaryFormatter();
         // The binder restricts which types the stream may create; any rejected type aborts the
         // whole read.
