@@ -102,7 +102,7 @@ public class MagiCameraWorldMap : MonoBehaviour
         // by DragSpeed scaled by frame time.
         if(tmpPos.x < limitSW.transform.position.x || tmpPos.x > limitNE.transform.position.x || tmpPos.z < limitSW.transform.position.z || tmpPos.z > limitNE.transform.position.z)
         {
-            tempDestination -= new Vector3(transform.position.normalized.x * m_DragSpeed.x, 0,transform.position.normalized.y * m_DragSpeed.y) * Time.deltaTime;
+            tempDestination -= new Vector3(transform.position.normalized.x * m_DragSpeed.x, 0,transform.position.normalized.z * m_DragSpeed.y) * Time.deltaTime;
         }
         else if (Input.GetMouseButtonDown(0))
         {

@@ -325,10 +325,11 @@ public class MagiWaypointScript : MonoBehaviour
     /// <returns><c>true</c>, if connected was checked, <c>false</c> otherwise.</returns>
     /// <param name="a_previous"> The previous waypoints </param>
     /// <param name="a_target"> The target waypoint which must to be connected to the waypoint </param>
-    public bool CheckConnected(GameObject a_previous, GameObject a_target, List<GameObject> a_path)
+    /// <param name="a_visited"> The waypoints already walked, null on the first call </param>
+    public bool CheckConnected(GameObject a_previous, GameObject a_target, List<GameObject> a_path, HashSet<GameObject> a_visited = null)
     {
-        // Depth-first walk over the two-way links. Only the waypoint just come from (a_previous)
-        // is skipped; no other visited set is kept.
+        // Depth-first walk over the two-way links. Each waypoint is entered once (a_visited), so
+        // a loop of links is not walked round again.
         if (gameObject.transform.gameObject == a_target)
         {
             // The path is built back to front. The target goes in first, then each waypoint as the
@@ -336,10 +337,12 @@ public class MagiWaypointScript : MonoBehaviour
             a_path.Add(gameObject.transform.gameObject);
             return true;
         }
+        if (a_visited == null)
+            a_visited = new HashSet<GameObject> { gameObject };
 
         foreach (GameObject waypoint in m_ConnectedWaypoints)
         {
-            if (waypoint != a_previous && waypoint.GetComponent<MagiWaypointScript>().CheckConnected(gameObject.transform.gameObject, a_target, a_path))
+            if (waypoint != a_previous && a_visited.Add(waypoint) && waypoint.GetComponent<MagiWaypointScript>().CheckConnected(gameObject.transform.gameObject, a_target, a_path, a_visited))
             {
                 // The first call passes a_previous as null, so the starting waypoint itself never
                 // goes into the path.

@@ -13,10 +13,11 @@ public class WorldMapTests : GameTest
 	static MagiWaypointScript Wp(string name) { return Wp<MagiWaypointScript>(name); }
 	static string Material(string name) { return GameObject.Find(name).GetComponent<Renderer>().sharedMaterial.name; }
 
-	/// <summary>Root and world map on save slot 0; the save is edited before the map reads it. Each level ends with a MagiEndLevel.</summary>
-	static void StartMap(Action<MagiSave.SlotData> save = null)
+	/// <summary>Root and world map on save slot 0; the save is edited before the map reads it, the map's objects after it is built. Each level ends with a MagiEndLevel.</summary>
+	static void StartMap(Action<MagiSave.SlotData> save = null, Action map = null)
 	{
 		RootScene.Register();
+		if (map != null) Host.RegisterScene(WorldMapScene.Name, () => { WorldMapScene.Build(); map(); });
 		WorldMapScene.Register();
 		foreach (string level in new[] { LevelScene.Name, WorldMapScene.SecondLevel, WorldMapScene.Door })
 			TestRoot.Scene(level, () => new GameObject("End").AddComponent<MagiEndLevel>());
@@ -143,5 +144,36 @@ public class WorldMapTests : GameTest
 		Assert.True(door.animator.GetBool(door.openingTrigger));
 		Assert.Contains(WorldMapScene.Door, Save.UnlockedWorldBlock);
 		Assert.Equal(1, MagiSave.Single.GameData.CollectiblesData.NbrCollectiblesCubes);
+	}
+
+	[Fact]
+	public void Click_FindsPathOutOfALoopOfLinks()
+	{
+		MagiWaypointScript fourth = null;
+		StartMap(d => d.WorldMapData.UnlockedWaypoints.AddRange(new[] { WorldMapScene.SecondLevel, WorldMapScene.Door }), () =>
+		{
+			// A bonus link from the first waypoint to the door closes a loop; the door leads on to a fourth waypoint.
+			Transform manager = Array.Find(SceneManager.GetSceneByName(WorldMapScene.Name).GetRootGameObjects(), g => g.name == "WorldManager").transform;
+			GameObject door = manager.Find(WorldMapScene.Door).gameObject;
+			fourth = WorldMapScene.Waypoint<MagiWaypointScript>("W02_Waypoint_01", new Vector3(12, 0, 6), "W02_Level01", "Level 4", false);
+			manager.Find(First).GetComponent<MagiWaypointScript>().m_WaypointBonus = door;
+			door.GetComponent<MagiWaypointScript>().m_WaypointUnlockedWhenLevelOver = fourth.gameObject;
+		});
+		LevelRig.Click(LevelRig.ScreenOf(fourth.transform.position));
+		Frames(100);
+		Assert.Same(fourth, Hero.CurrentWaypoint);
+		Assert.Equal(fourth.transform.position + Hero.offsetPosition, Hero.transform.position);
+		Assert.Equal("W02_Level01", Save.CurrentWaypoint);
+	}
+
+	[Fact]
+	public void Camera_OutsideLimitsIsPushedBackInside()
+	{
+		StartMap();
+		MagiCameraWorldMap cam = Camera.main.GetComponent<MagiCameraWorldMap>();
+		cam.m_DragSpeed = new Vector2(10, 10);
+		cam.TeleportCamera(new Vector3(0, 0, -15));
+		Frames(60);
+		Assert.InRange(cam.transform.position.z, -20f, -19f);
 	}
 }
