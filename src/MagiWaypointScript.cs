@@ -382,8 +382,9 @@ public class MagiWaypointScript : MonoBehaviour
         CheckLines(m_LineToBonus, m_WaypointBonus, m_TransparencyAtStartBonus);
 
 		// Check if there is a line too much and destroy it
-		foreach (Transform child in transform)
+		for (int i = transform.childCount - 1; i >= 0; i--)
 		{
+			Transform child = transform.GetChild(i);
 			// Only the two tracked lines survive. Any other child tagged "Line" is removed, so
 			// other children must not carry that tag.
 			if (child.gameObject.tag == "Line" && child.gameObject != m_LineToBonus && child.gameObject != m_LineToUnlocked)

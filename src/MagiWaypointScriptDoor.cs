@@ -65,7 +65,7 @@ public class MagiWaypointScriptDoor : MagiWaypointScript
 
     public override void OnPlayerLeaved()
     {
-        if (textCoast.gameObject.activeInHierarchy && isOpen)
+        if (textCoast.gameObject.activeInHierarchy)
         {
             textCoast.gameObject.SetActive(false);
         }
@@ -87,7 +87,7 @@ public class MagiWaypointScriptDoor : MagiWaypointScript
             ManageMaterials();
         }
 
-        if (!isOpen)
+        if (!isOpen && MagiSave.Single != null)
         {
             //Open the door
             animator.SetTrigger(openingTrigger + "_");

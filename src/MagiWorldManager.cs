@@ -182,10 +182,9 @@ public class MagiWorldManager : MonoBehaviour
         }
 
         // In case the player has no initial spawn (First time we play for instance)
-        if (m_Player && waypoints != null && m_Player.StartWaypoint == null && waypoints.Length >= 0)
+        if (m_Player && waypoints != null && m_Player.StartWaypoint == null && waypoints.Length > 0)
         {
-            // Falls back to the first waypoint found in the hierarchy; the array must not be
-            // empty.
+            // Falls back to the first waypoint found in the hierarchy.
             m_Player.StartWaypoint = waypoints[0];
         }
 

@@ -154,6 +154,7 @@ public class MagiWorldMapCharacter : MonoBehaviour
 		m_CurrentWaypoint = m_StartingWaypoint;
 		// Setup camera
 		CameraWorld.TeleportCamera(transform.position);
+		CameraWorld.OnDestination -= DestinationAchieved;
 		CameraWorld.OnDestination += DestinationAchieved;
 
 		// SETUP
@@ -426,6 +427,8 @@ public class MagiWorldMapCharacter : MonoBehaviour
 
 		transform.position = target.transform.position + offsetPosition;
 		m_CurrentWaypoint = target;
+		MagiSave.Single.GameData.WorldMapData.CurrentWaypoint = target.m_SceneToLoad;
+		m_CurrentWaypoint.OnPlayerArrived();
 		teleportation_OUT.Play();
 
         yield return new WaitForSeconds(0.75f);
@@ -459,7 +462,7 @@ public class MagiWorldMapCharacter : MonoBehaviour
 				m_PathTargeted = l_path;
 				if (m_PathTargeted.Count > 1)
 				{
-					if (m_PathTargeted[m_PathTargeted.Count - 2] == m_CurrentWaypoint)
+					if (m_PathTargeted[m_PathTargeted.Count - 2] == m_CurrentWaypoint.gameObject)
 					{
 						m_PathTargeted.Remove(m_PathTargeted[m_PathTargeted.Count - 1]);
 					}
@@ -522,11 +525,11 @@ public class MagiWorldMapCharacter : MonoBehaviour
 			// travel.
 			if (m_WaypointTargeted.transform.position.x - transform.position.x < 0)
 			{
-				transform.localScale = new Vector3(-0.15f, transform.localScale.y, transform.localScale.x);
+				transform.localScale = new Vector3(-0.15f, transform.localScale.y, transform.localScale.z);
 			}
 			else
 			{
-				transform.localScale = new Vector3(0.15f, transform.localScale.y, transform.localScale.x);
+				transform.localScale = new Vector3(0.15f, transform.localScale.y, transform.localScale.z);
 			}
 
 			m_animator.SetFloat("Speed", 20);

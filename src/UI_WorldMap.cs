@@ -19,6 +19,7 @@ public class UI_WorldMap : MonoBehaviour
 		if (!m_Player)
 		{
 			Debug.Log("There is no object with the tag \"Player\" in the scene");
+			return;
 		}
 		m_ScriptPlayer = m_Player.GetComponent<MagiWorldMapCharacter>();
 	}
