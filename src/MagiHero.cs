@@ -912,7 +912,7 @@ public class MagiHero : MagiMono
             }
             else if (InputsActive && !m_CurHeavy)
             {
-                crouch = Input.GetKeyDown(KeyCode.LeftControl);
+                crouch = Input.GetKey(KeyCode.LeftControl);
                 move = CrossPlatformInputManager.GetAxis("Horizontal");
             }
             else
@@ -1211,11 +1211,11 @@ public class MagiHero : MagiMono
             RaycastHit2D resultRaycast2 = BareerRaycast(from2, to2);
             RaycastHit2D resultRaycast3 = new RaycastHit2D();
 
-            if (resultRaycast.collider != null && resultRaycast2.collider == null || resultRaycast.distance < resultRaycast2.distance)
+            if (resultRaycast.collider != null && (resultRaycast2.collider == null || resultRaycast.distance < resultRaycast2.distance))
             {
                 resultRaycast3 = resultRaycast;
             }
-            if (resultRaycast.collider == null && resultRaycast2.collider != null || resultRaycast.distance >= resultRaycast2.distance)
+            if (resultRaycast2.collider != null && (resultRaycast.collider == null || resultRaycast.distance >= resultRaycast2.distance))
             {
                 resultRaycast3 = resultRaycast2;
             }
@@ -1230,7 +1230,7 @@ public class MagiHero : MagiMono
 
             // This finds the ground under the pulled-back spot, down to one foot-collider height
             // below the feet. The farthest ground hit wins.
-            RaycastHit2D barrierGround = BareerRaycast(to - offset, (to - offset).SetY(transform.position.y - characterHeight - m_FootCollider.bounds.size.y) - offset, false);
+            RaycastHit2D barrierGround = BareerRaycast(to - offset, (to - offset).SetY(transform.position.y - characterHeight - m_FootCollider.bounds.size.y), false);
             if (barrierGround.collider != null)
             {
                 if (!MagiUtils.IsBarrier(barrierGround.collider.gameObject))
@@ -1242,7 +1242,7 @@ public class MagiHero : MagiMono
             {
                 // When there is nothing under that spot, this line runs back toward the hero at
                 // that depth to find where the ground ends.
-                RaycastHit2D barrierGroundCheck = Physics2D.Linecast((to - offset).SetY(transform.position.y - characterHeight - m_FootCollider.bounds.size.y) - offset, transform.position.SetY(transform.position.y - characterHeight - m_FootCollider.bounds.size.y), MagiUtils.GetGroundLayerMask());
+                RaycastHit2D barrierGroundCheck = Physics2D.Linecast((to - offset).SetY(transform.position.y - characterHeight - m_FootCollider.bounds.size.y), transform.position.SetY(transform.position.y - characterHeight - m_FootCollider.bounds.size.y), MagiUtils.GetGroundLayerMask());
                 if (barrierGroundCheck.collider)
                 {
                     // The point is nudged 0.05 back toward the hero so the line lands on the

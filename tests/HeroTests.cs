@@ -148,6 +148,46 @@ public class HeroTests : GameTest
 	}
 
 	[Fact]
+	public void Barrier_StopsAtAWallOnlyItsUpperRayMeets()
+	{
+		Level(() => LevelScene.Ground("Ledge", new Vector2(5, 4.5f), new Vector2(2, 3)));
+		LevelRig.Zone(MagiPower.Bareer, Spawn);
+		Frames(2);
+		LevelRig.Key(KeyCode.Space);
+		MagiBareer barrier = Assert.Single(Object.FindObjectsOfType<MagiBareer>());
+		Assert.Equal(4f, barrier.transform.position.x, 2);
+		Assert.Equal(0f, barrier.transform.position.y, 2);
+	}
+
+	[Fact]
+	public void Barrier_PulledBackOverAPitStandsAtTheGroundsEdge()
+	{
+		Level(() =>
+		{
+			LevelScene.Ground("PitWall", new Vector2(22, 0), new Vector2(2, 12));
+			LevelScene.Ground("Deep", new Vector2(17, -3), new Vector2(6, 6));
+		});
+		Vector3 at = new Vector3(15, 3.25f);
+		LevelRig.Zone(MagiPower.Bareer, at);
+		hero.transform.position = at;
+		Frames(5);
+		LevelRig.Key(KeyCode.Space);
+		MagiBareer barrier = Assert.Single(Object.FindObjectsOfType<MagiBareer>());
+		Assert.Equal(19.95f, barrier.transform.position.x, 2);
+		Assert.Equal(0f, barrier.transform.position.y, 2);
+	}
+
+	[Fact]
+	public void Crouch_SlowsTheWalkWhileHeld()
+	{
+		Level();
+		Host.HoldKey(KeyCode.LeftControl);
+		Host.HoldKey(KeyCode.RightArrow);
+		Frames(10);
+		Assert.Equal(8f * 0.36f, Body.velocity.x, 3);
+	}
+
+	[Fact]
 	public void Teleport_MakesAGatePairUnlessTheOutputIsPainted()
 	{
 		Level();
