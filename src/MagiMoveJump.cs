@@ -144,7 +144,7 @@ public class MagiMoveJump : MagiMono
                 // A floor contact has a normal pointing mostly up and touches below local y -0.2.
                 // A wall contact has a sideways normal and touches in front (local x > 0). Turn
                 // still applies its minimum delay.
-                if (point.normal.y > 0.4f
+                if (m_Airing && point.normal.y > 0.4f
                     && localContact.y < -0.2f)
                 {
                     TouchGround();

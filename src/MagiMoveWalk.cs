@@ -29,6 +29,7 @@ public class MagiMoveWalk : MagiMono
     private int m_cliffDetectLayers;
 
     private bool m_stop;
+    private bool m_wasTouchingIsGround = true;
     public bool stop
     {
         set
@@ -99,8 +100,9 @@ public class MagiMoveWalk : MagiMono
         }
 			
         // Ground contact is recorded before any turn, so landing is judged against the state at
-        // the start of the frame.
-        bool wasTouchingIsGround = touchingIsGround;
+        // the start of the last frame the enemy walked.
+        bool wasTouchingIsGround = m_wasTouchingIsGround;
+        m_wasTouchingIsGround = touchingIsGround;
 		if ((canTurn || cliffDetected) && touchingIsGround)
         {
             // Probes the opposite side by negating the probe's local x. If that side is blocked

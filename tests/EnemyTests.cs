@@ -251,6 +251,25 @@ public class EnemyTests : GameTest
 	}
 
 	[Fact]
+	public void WalkerDroppedPlaysTheLandingSound()
+	{
+		MagiEnemy enemy = null;
+		LoadScene("lvl", () =>
+		{
+			LevelRig.Box("Ground", new Vector2(0, 0), new Vector2(10, 1));
+			enemy = EnemyRig.Enemy<MagiEnemy>("TypeA", new Vector2(0, 3));
+			EnemyRig.Walk(enemy, 1f);
+		});
+		AudioSource audio = enemy.GetComponent<AudioSource>();
+		Frames(1);
+		Assert.False(audio.isPlaying);
+		int n = 0;
+		while (audio.clip == null && n++ < 60) Frames(1);
+		Assert.Equal("land", audio.clip.name);
+		Assert.True(audio.isPlaying);
+	}
+
+	[Fact]
 	public void JumperJumpsForwardAndLands()
 	{
 		MagiEnemy enemy = null;
@@ -264,13 +283,16 @@ public class EnemyTests : GameTest
 		Frames(20);
 		Assert.Equal(0f, enemy.transform.position.x, 2);
 		float top = 0;
-		for (int i = 0; i < 80; i++) { Frames(1); top = Mathf.Max(top, enemy.transform.position.y); }
+		for (int i = 0; i < 40; i++) { Frames(1); top = Mathf.Max(top, enemy.transform.position.y); }
 		Assert.True(top > 2.5f, "top " + top);
 		Assert.True(anim.GetBool("TypeA_jumping"));
 		Frames(40);
 		Assert.InRange(enemy.transform.position.y, 0.99f, 1.01f);
 		Assert.True(enemy.transform.position.x > 2f);
 		Assert.False(anim.GetBool("isAiring"));
+		// Though it still slides (a ground contact every step), it jumps again its delay after landing.
+		Frames(20);
+		Assert.True(enemy.transform.position.y > 1.2f);
 	}
 
 	// Turned by MagiUtils.FlipHorizontal (a Vector2 scale, so z 0), an enemy still sees in local space.
