@@ -109,6 +109,10 @@ public class MagiWeapon : MonoBehaviour
                     m_detectedTargetPosition = MagiHero.Single.transform.position;
                 }
             }
+            else
+            {
+                m_targetDetected = false;
+            }
         }
 
         // Burst shots after the first fire here, one per BulletBurstInterval. If knock-back blocks

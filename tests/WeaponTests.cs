@@ -69,6 +69,26 @@ public class WeaponTests : GameTest
 	}
 
 	[Fact]
+	public void AimingWeaponIgnoresADematerialisedHero()
+	{
+		MagiWeapon gun = null;
+		MagiHero hero = LevelRig.Build(() =>
+		{
+			var enemy = Enemy<MagiEnemyShooter>("TypeC", new Vector2(6, 1.5f), false, 3);
+			enemy.transform.localScale = new Vector3(-1, 1, 1);
+			gun = SightedGun(enemy, Bullet("EnemyShot", true));
+			gun.AutoAim = true;
+		});
+		LevelRig.Play();
+		Zone(MagiPower.Demat, LevelRig.Spawn);
+		Host.HoldKey(KeyCode.Space);
+		Frames(60);
+		Assert.True(hero.CurrentDemat);
+		Assert.False(gun.targetInRange);
+		Assert.Empty(Live());
+	}
+
+	[Fact]
 	public void EnemyBulletsPassEnemiesAndStopOnWallsAndOpposingBullets()
 	{
 		MagiEnemy between = null;
