@@ -16,7 +16,7 @@ public class MagiEnemy : MagiMono
     [Header("if Hit")]
     public Vector2 m_stunImpulse = new Vector2(-5, 10);
 
-    public Color colorHit = new Color(160,50,50);
+    public Color colorHit = new Color(160 / 255f, 50 / 255f, 50 / 255f);
     public float timeBetweenHits= 0.12f;
     public int colorSwapingQt= 5;
 

@@ -101,7 +101,7 @@ public class MagiMoveJump : MagiMono
         }
         else if( m_airingTimeStart + m_forceAiringDelay < Time.time)
         { // We check for ground in case the ground collision was missed.
-            if(Physics2D.Raycast(transform.position, transform.up, -1.5f, MagiUtils.GetGroundLayerMask()))
+            if(Physics2D.Raycast(transform.position, transform.up * -1f, 1.5f, MagiUtils.GetGroundLayerMask()))
             {
                 TouchGround();
             }

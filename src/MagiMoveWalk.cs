@@ -192,6 +192,6 @@ public class MagiMoveWalk : MagiMono
 
         Gizmos.color = Color.cyan;
         // Cyan shows the mirrored wall probe checked before turning.
-        Gizmos.DrawLine(transform.TransformPoint(m_wallCheckStart.localPosition.SetX(-m_wallCheckStart.localPosition.x)), transform.TransformPoint(m_wallCheckEnd.localPosition.SetX(-m_wallCheckEnd.localPosition.x)));
+        if (m_wallCheckStart != null && m_wallCheckEnd != null) Gizmos.DrawLine(transform.TransformPoint(m_wallCheckStart.localPosition.SetX(-m_wallCheckStart.localPosition.x)), transform.TransformPoint(m_wallCheckEnd.localPosition.SetX(-m_wallCheckEnd.localPosition.x)));
     }
 }

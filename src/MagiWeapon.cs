@@ -85,7 +85,7 @@ public class MagiWeapon : MonoBehaviour
         m_targetDetected = false;
         m_detectedTargetPosition = Vector3.zero;
 
-        if (FireOnlyIfDetected)
+        if (FireOnlyIfDetected && MagiHero.Single != null)
         {
             Vector3 worldPosToHero = MagiHero.Single.transform.position - GetWorldPosition();
             // The detection box is in local space: ahead along local +X up to DetectRadius, and
