@@ -257,6 +257,7 @@ public class MagiHero : MagiMono
         m_FacingRight = true;
         m_CurDemat = false;
         m_PrevDemat = false;
+        Physics2D.IgnoreLayerCollision(MagiUtils.GetPlayerLayer(), MagiUtils.GetDematLayer(), false);
         m_CurHeavy = false;
         m_CurInstantStop = false;
         m_wallGrounded = false;

@@ -286,6 +286,26 @@ public class HeroTests : GameTest
 	}
 
 	[Fact]
+	public void Demat_RetryWhileDematerialisedLeavesTheDematLayerSolid()
+	{
+		Vector3 on = new Vector3(0, 10.25f, 0);
+		Level(() => LevelRig.Box("DematFloor", new Vector2(0, 6.5f), new Vector2(6, 1), MagiUtils.LayerDemat));
+		LevelRig.Zone(MagiPower.Demat, on);
+		hero.transform.position = on;
+		Frames(10);
+		Host.HoldKey(KeyCode.Space);
+		Frames(5);
+		Assert.True(hero.CurrentDemat);
+		LevelRig.Press("Restart");
+		Host.HoldKey(KeyCode.Space, false);
+		Frames(80);
+		Assert.Equal(MagiHeroState.None, State);
+		hero.transform.position = on;
+		Frames(30);
+		Assert.Equal(on.y, hero.transform.position.y, 1);
+	}
+
+	[Fact]
 	public void Heavy_TriplesGravityAndPinsHeroWhileHeld()
 	{
 		Level();
