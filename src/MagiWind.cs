@@ -49,7 +49,8 @@ public class MagiWind : MagiMono {
 		}
 
 		m_Collider = GetComponent<BoxCollider2D>();
-		m_Fx = transform.Find("FX__Wind").gameObject;
+		Transform fx = transform.Find("FX__Wind");
+		m_Fx = fx ? fx.gameObject : null;
 		if (m_Fx && m_Collider) {
 			systems = new WindDataParticles(m_Collider) {
 				Particles = GameActions.GetComponentsHierarchy<ParticleSystem>(transform)
@@ -75,7 +76,7 @@ public class MagiWind : MagiMono {
 		base.Setup();
 
 		m_Started = true;
-		All.Add(this);
+		if (!All.Contains(this)) All.Add(this);
 		// This offset makes the cycle start at phase 0 now. With a duration of 5 and Time.time 12,
 		// timeLapse is 3, and (12 + 3) % 5 = 0.
 		timeLapse = m_CycleDuration - Time.time % m_CycleDuration;
@@ -102,6 +103,11 @@ public class MagiWind : MagiMono {
 	private void Stop() {
 		All.Remove(this);
 		m_Started = false;
+	}
+
+	protected override void OnDestroy() {
+		base.OnDestroy();
+		Stop();
 	}
 
 	private void Update() {
@@ -198,7 +204,7 @@ public class MagiWind : MagiMono {
 	private void OnTriggerExit2D(Collider2D a_collider) {
 		switch (a_collider.tag) {
 			case "Player": {
-				if (m_AppliedHero != null) {
+				if (m_AppliedHero != null && a_collider.gameObject == m_AppliedHero.gameObject) {
 					m_AppliedHero = null;
 				}
 				break;

@@ -123,6 +123,26 @@ public class PropTests : GameTest
 		Assert.True(fx.isPlaying);
 	}
 
+	[Fact]
+	public void Wind_WithoutFxPushesBodies_AndLeavesTheListWhenUnloaded()
+	{
+		MagiWind.GetAll().Clear();
+		Rigidbody2D crate = null;
+		LevelRig.Build(() =>
+		{
+			LevelRig.Trigger("Wind", new Vector3(0, 7, 0), new Vector2(10, 4)).AddComponent<MagiWind>().m_CycleAmplitudeRatio = AnimationCurve.Linear(0, 1, 1, 1);
+			crate = LevelRig.Crate(new Vector3(0, 7, 0));
+		});
+		LevelRig.Play();
+		Assert.True(crate.velocity.x > 0f);
+
+		MagiManageLevels.Single.ReloadCurrentLevel();
+		TestRoot.Scene("Other");
+		UnityEngine.SceneManagement.SceneManager.LoadScene("Other");
+		Frames(2);
+		Assert.Empty(MagiWind.GetAll());
+	}
+
 	static Transform Pan(Transform balance, string name, float x)
 	{
 		GameObject pan = Wiring.Child(balance, name, new Vector3(x, 0));
