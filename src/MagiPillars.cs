@@ -52,12 +52,12 @@ public class MagiPillars : MagiMono
 		}
 
 		Vector2 collSize = new Vector2(top.GetComponent<SpriteRenderer>().sprite.bounds.size.x, top.GetComponent<SpriteRenderer>().sprite.bounds.size.y + offsetColl);
-		// The collider centre starts above the pivot by half the top sprite plus half of
-		// offsetColl. It is moved down once the tiles have added height.
+		// The collider centre starts above the pivot by half the top sprite plus offsetColl. It
+		// is moved down once the tiles have added height.
 		Vector2 collOffset = new Vector2(0,  (collSize.y / 2f) + (offsetColl / 2f));
 		
-		// If too many tiles, remove
-		if (tiles != null && iterations < tiles.Length)
+		// Tiles from an earlier Init are removed and built again from iterations
+		if (tiles != null)
 		{
 			for (int i = 0; i < tiles.Length; i++)
 			{
@@ -104,8 +104,9 @@ public class MagiPillars : MagiMono
 				}
 			}
 
-			// Shifting down by half the added height keeps the collider's top edge on the top
-			// sprite while its bottom reaches the last tile.
+			// Shifting down by half the whole height keeps the collider's top edge offsetColl above
+			// the top of the centre-pivoted top sprite, and puts its bottom half a top sprite below
+			// the last tile's pivot.
 			collOffset.y -= collSize.y / 2f;
 		}
 
@@ -172,9 +173,8 @@ public class MagiPillars : MagiMono
 				end.y - start.y
 			);
 
-			// Vector3.Angle is unsigned (0 to 180), so paths mirrored across the pillar's up axis
-			// get the same turn.
-			transform.Rotate(new Vector3(0, 0,  -Vector3.Angle(transform.up, dir) + 180));
+			// Turns the pillar's up axis to point back along the path, from end to start.
+			transform.Rotate(new Vector3(0, 0,  Vector3.SignedAngle(transform.up, dir, Vector3.forward) + 180));
 		}
 
         transform.position = Vector3.Lerp(start, end, startAt);

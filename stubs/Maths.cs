@@ -79,6 +79,10 @@ namespace UnityEngine
             return (float)Math.Acos(Mathf.Clamp(Dot(from, to) / den, -1f, 1f)) * Mathf.Rad2Deg;
         }
 
+        /// <summary>Angle as <see cref="Angle"/>, negative when from turns to to clockwise about axis.</summary>
+        public static float SignedAngle(Vector3 from, Vector3 to, Vector3 axis) =>
+            Angle(from, to) * (Dot(axis, Cross(from, to)) < 0f ? -1f : 1f);
+
         public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
 
         public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta)

@@ -43,6 +43,20 @@ public class PropTests : GameTest
 	}
 
 	[Fact]
+	public void Pillar_OrientTurnsTopBackAlongALeftwardPath()
+	{
+		MagiPillars pillar = null;
+		LoadScene("lvl", () =>
+		{
+			GameObject top = Wiring.Child(null, "Top");
+			top.AddComponent<SpriteRenderer>().sprite = Placeholders.Sprite("top");
+			pillar = new GameObject("Pillar").AddComponent<MagiPillars>().Set("top", top).Set("tile", Placeholders.Sprite("tile"))
+				.Set("orient", true).Set("end", new Vector3(-4, 0, 0));
+		});
+		Assert.Equal(1f, pillar.transform.up.x, 3);
+	}
+
+	[Fact]
 	public void Shadow_FollowsGroundBelow()
 	{
 		MagiShadow shadow = null;
