@@ -24,7 +24,7 @@ public class FloatingCrystals : MonoBehaviour
 		transform.position = new Vector3(transform.position.x, originalY + ((Mathf.Sin(Time.time * speed)) * floatStrength),
 			transform.position.z);
 
-		transform.Rotate(transform.rotation.x, rotationSpeed, transform.rotation.z);
+		transform.Rotate(0, rotationSpeed, 0);
 
 	}
 }

@@ -32,7 +32,7 @@ public class MagiPowerZone : MonoBehaviour
 		sprtRen = GameActions.GetComponentsHierarchy<SpriteRenderer>(transform);
 		partRen = GameActions.GetComponentsHierarchy<ParticleSystem>(transform);
 
-		// started stays true, so each instance starts the fade coroutine at most once.
+		// OnDisable stops the fade coroutine and clears started, so enabling starts it again.
 		if (!started)
 			StartCoroutine(AlphaLerp());
 		Painted.Add(this);
@@ -47,6 +47,8 @@ public class MagiPowerZone : MonoBehaviour
 
 	private void OnDisable()
 	{
+		StopAllCoroutines();
+		started = false;
 		Painted.Remove(this);
 	}
 
