@@ -97,26 +97,26 @@ public class UILayer_Game : UILayer
                 //Permet de récupérer l'index de selection
                 int temp = i;
 
-                //Vérifier si les boutons sont actif (les curseurs de puissance)
-                if (powers[i].gameObject.activeInHierarchy && i > 0)
+                //Les curseurs de puissance, actifs ou non (l'index 0 n'en est pas un)
+                if (i > 0)
                 {
                     //Mise à jour de la dernière sélection
-                    if (currPosition == -1)
+                    if (currPosition == -1 && powers[i].gameObject.activeInHierarchy)
                         currPosition = i;
 
-                    // Listeners are added only on the first call, so later NewBoardActivated calls
-                    // do not stack them. Every power must be a ButtonRepeatable, or the cast
-                    // throws. justClicked marks a press that began on a power, so the same frame's
-                    // Submit does not start drawing.
+                    // Listeners are added only on the first call that finds the power bar, so later
+                    // NewBoardActivated calls do not stack them. Every power must be a
+                    // ButtonRepeatable, or the cast throws. justClicked marks a press that began on a
+                    // power, so the same frame's Submit does not start drawing.
                     if (!initiated)
                         ((ButtonRepeatable)powers[i]).onPointerDown.AddListener(delegate { ButtonSelected(temp); if (device == InputDevice.Touch || Application.isEditor) justClicked = true; });
                 }
                 else if(!initiated)
                     ((ButtonRepeatable)powers[i]).onPointerDown.AddListener(delegate { MagiPainter2.Single.ResetSelection(); ButtonSelected(temp); });
             }
-        }
 
-        initiated = true;
+            initiated = true;
+        }
     }
 
     //Natives
@@ -219,7 +219,7 @@ public class UILayer_Game : UILayer
 
                         //Mise à jour du curseur
                         lastOffset = new Vector3(Mathf.Clamp01(lastOffset.x + offsetX), Mathf.Clamp01(lastOffset.y + offsetY), -c.transform.position.z);
-                        cursor.transform.position = new Vector3(lastOffset.x * cursorRect.sizeDelta.x / 2.0f, lastOffset.y * cursorRect.sizeDelta.y / 2.0f);
+                        cursor.transform.position = new Vector3(lastOffset.x * cursorRect.sizeDelta.x, lastOffset.y * cursorRect.sizeDelta.y);
                     }
 
                     //Navigation dans les powers
@@ -401,7 +401,7 @@ public class UILayer_Game : UILayer
         //Changement de réglages
         if (defaultPuzzle)
         {
-            cursor.transform.position = lastOffset;
+            cursor.transform.position = new Vector3(lastOffset.x * cursorRect.sizeDelta.x, lastOffset.y * cursorRect.sizeDelta.y);
 
             //Update de la sélection
             if (currPosition >= 1 && currPosition < powers.Length)

@@ -82,6 +82,19 @@ public class BoardPlanningTests : GameTest
 	}
 
 	[Fact]
+	public void PadCursor_ShowsWherePadPaints()
+	{
+		MagiPainter2 painter = Level(new MagiAvailablePowerSetup { Jet = 1 });
+		// Pad: the right bumper picks the next power (Jet), A paints it at the pad cursor.
+		LevelRig.Key(KeyCode.JoystickButton5);
+		LevelRig.Key(KeyCode.JoystickButton0);
+		MagiPowerZone zone = Assert.Single(MagiPowerZone.Painted);
+		Transform cursor = painter.transform.Find("Canvas/Cursor");
+		Assert.True(cursor.gameObject.activeSelf);
+		Assert.True(Vector2.Distance(LevelRig.ScreenOf(zone.transform.position), cursor.position) < 1, cursor.position.ToString());
+	}
+
+	[Fact]
 	public void PlacedZone_GrabbedAndMovedWithoutCost()
 	{
 		Level(new MagiAvailablePowerSetup { Jet = 1 });

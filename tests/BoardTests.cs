@@ -90,6 +90,27 @@ public class BoardTests : GameTest
 	}
 
 	[Fact]
+	public void GameLayerShownBeforePainter_NextBoardPowerPicked()
+	{
+		// The game layer is first shown while the HUD (painter and power bar) is hidden.
+		TwoBoards(new MagiAvailablePowerSetup { Dash = 1, Jet = 1 });
+		GameObject hud = MagiPainter2.Single.gameObject;
+		UILayer_Game first = hud.GetComponentInChildren<UILayer_Game>();
+		first.enabled = false;
+		hud.SetActive(false);
+		var ui = new GameObject("GameUI");
+		ui.SetActive(false);
+		ui.AddComponent<UILayer_Game>().Set("cursor", first.Get<GameObject>("cursor")).Set("touchInterface", new GameObject[0]);
+		ui.SetActive(true);
+		hud.SetActive(true);
+
+		Enter(MagiHero.Single.gameObject, new Vector3(9, 3.25f, 0));
+		LevelRig.Pick(MagiPower.Jet);
+		LevelRig.Paint(new Vector3(30, 4, 0));
+		Assert.Equal(MagiPower.Jet, Assert.Single(MagiPowerZone.Painted).Power);
+	}
+
+	[Fact]
 	public void EndLevel_HandsResultsToWorldMap()
 	{
 		WorldMapScene.Register();
