@@ -599,7 +599,7 @@ public class MagiPainter : MonoBehaviour
 			// The top tenth of the screen is left to the buttons. Screen.height is an int, so 1080
 			// gives 1080 * 18 / 20 = 972. A button at y 10 with height 0.05 * 1920 = 96 ends 106
 			// pixels from the top, inside that 108-pixel band.
-			if (screenPos.y < Screen.height * 18 / 20) // not a user interface
+			if (screenPos.y < Screen.height * 18 / 20 || Input.GetKeyUp(KeyCode.Mouse0)) // not a user interface, or a release
 			{
 				// ScreenToWorldPoint takes z as distance from the camera. A camera at z -10 gives
 				// 10, which puts the point on the z = 0 plane.
@@ -666,9 +666,9 @@ public class MagiPainter : MonoBehaviour
 					if (m_CurrentPowerModel != null)
 					{
 						MagiPowerZone zone = m_CurrentPowerModel.GetComponent<MagiPowerZone>();
-						// Painting always spends from mCurrentPowersCount, even in infinite mode.
-						// InifinitePowers only changes the labels and which buttons show.
-						if (mCurrentPowersCount.GetPower(zone.Power) > 0)
+						// Painting always spends from mCurrentPowersCount; in infinite mode the count
+						// may go below zero.
+						if (InifinitePowers || mCurrentPowersCount.GetPower(zone.Power) > 0)
 						{
 							mCurrentPowersCount.ModifyPower(zone.Power, -1);
 							

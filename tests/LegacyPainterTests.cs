@@ -86,6 +86,21 @@ public class LegacyPainterTests : GameTest
 	}
 
 	[Fact]
+	public void LegacyPainter_ReleaseInButtonBand_DropsOverlappingZone()
+	{
+		Level(new MagiAvailablePowerSetup { Jet = 2 });
+		LevelRig.Key(KeyCode.Alpha5);
+		LevelRig.Paint(A);
+		Vector2 near = LevelRig.ScreenOf(A + new Vector3(1, 0, 0));
+		LevelRig.Press(LevelRig.ScreenOf(new Vector3(7, 3, 0)));
+		Host.SetMouse(near.x, near.y);
+		Frames(1);
+		LevelRig.Release(new Vector2(near.x, 1050));
+		Assert.Single(MagiPowerZone.Painted);
+		Assert.Equal(1, Left(MagiPower.Jet));
+	}
+
+	[Fact]
 	public void LegacyPainter_ResetShowsDialog_StartSavesAndReentryLoads()
 	{
 		Level(new MagiAvailablePowerSetup { Jet = 1 });
