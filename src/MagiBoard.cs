@@ -136,7 +136,8 @@ public class MagiBoard : MagiMono
 		CameraLowerPosition = transform.TransformPoint(Vector3.up * _CameraLowerPosition).y;
 		CameraRightPosition = transform.TransformPoint(Vector3.right * _CameraRightPosition).x;
         MagieHeroLowerPosition = transform.TransformPoint(Vector3.up * _MagieHeroLowerPosition).y;
-		All.Add(this);
+		if (!All.Contains(this))
+			All.Add(this);
 
 		// A respawn board found by name takes priority. The DefaultBoard is activated only when
 		// there is no respawn name, and nothing happens if a board is already current.
@@ -182,11 +183,13 @@ public class MagiBoard : MagiMono
 	{
 		animatorCamera.enabled = true;
 		MagiHero.Single.InputsActive = false;
-		MagiPainter2.Single.DisableUI();
+		if (MagiPainter2.Single != null)
+			MagiPainter2.Single.DisableUI();
 
 		yield return new WaitForSeconds(waiting);
 
-		MagiPainter2.Single.EnableUI();
+		if (MagiPainter2.Single != null)
+			MagiPainter2.Single.EnableUI();
 		MagiHero.Single.InputsActive = true;
 		animatorCamera.enabled = false;
 		if (playAnimationOnlyOnce)
@@ -264,7 +267,7 @@ public class MagiBoard : MagiMono
 		if (noGoBackWall != null)
 			noGoBackWall.SetActive(true);
 
-		if(isAutoScroll)
+		if(isAutoScroll && lPainter != null)
 			lPainter.ExitPaintMode();
 		AttachInitAnimation();
 	}

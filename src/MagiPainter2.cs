@@ -441,7 +441,8 @@ public class MagiPainter2 : MonoBehaviour
 		{
 			_instance = this;
 		}
-		InitBoardPowers();
+		if (_powersUI == null)
+			InitBoardPowers();
 	}
 
 	void OnDisable()
